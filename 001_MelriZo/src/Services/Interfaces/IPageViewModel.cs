@@ -1,0 +1,18 @@
+namespace MelriZo.Services.Interfaces
+{
+    /// <summary>
+    /// Extends the non-generic IPageViewModel, so parameterised view models can also be used where
+    /// a plain page view model is expected.
+    /// </summary>
+    public interface IPageViewModel<T> : IPageViewModel
+    {
+        /// <summary>
+        /// Gets or sets the parameter.
+        /// </summary>
+        /// <value>
+        /// The parameter.
+        /// </value>
+        T Parameter { get; set; }
+
+    }
+}

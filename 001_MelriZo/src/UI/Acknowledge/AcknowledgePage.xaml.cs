@@ -1,0 +1,22 @@
+using MelriZo.Resx;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using BelbeLor.Core.UI.Extensions;
+
+namespace MelriZo.UI.Acknowledge
+{
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AcknowledgePage : ContentPage
+    {
+
+        /// <summary>
+        /// Sets no BindingContext; compiled bindings expect an AcknowledgePageViewModel supplied by
+        /// the caller.
+        /// </summary>
+        public AcknowledgePage()
+        {
+            InitializeComponent();
+        }
+    }
+}

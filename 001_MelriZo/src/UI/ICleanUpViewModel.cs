@@ -1,0 +1,10 @@
+namespace MelriZo.UI
+{
+    public interface ICleanUpViewModel
+    {
+        /// <summary>
+        /// Cleans up.
+        /// </summary>
+        void CleanUp();
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MelriZo.UI.VideoViewer
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class VideoViewerPage : ContentPage
+    {
+        /// <summary>
+        /// Bindings resolve against VideoViewerPageViewModel, attached to the page by
+        /// ViewModelBehavior.
+        /// </summary>
+        public VideoViewerPage() => InitializeComponent();
+    }
+}

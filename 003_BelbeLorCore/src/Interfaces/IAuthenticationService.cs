@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace BelbeLor.Core.Interfaces
+{
+    public interface IAuthenticationService
+    {
+        /// <summary>
+        /// Call once, before any other member.
+        /// </summary>
+        void Initialize(IEnvironmentService environmentService, IEnumerable<ILogoutHandler> logoutHandlers, IBiometricService biometricService);
+        Task CheckBearerAudienceChange();
+        Task CheckLogin();
+        bool IsAuthenticated { get; }
+        Task<string> GetBearerToken();
+        Task Logout();
+    }
+
+    /// <summary>
+    /// AuthenticationServiceBase calls every registered handler in turn and tracks each failure
+    /// instead of propagating it.
+    /// </summary>
+    public interface ILogoutHandler
+    {
+        Task Logout();
+    }
+}

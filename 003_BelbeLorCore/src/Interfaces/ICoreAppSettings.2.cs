@@ -1,0 +1,23 @@
+using Plugin.Media.Abstractions;
+
+namespace BelbeLor.Core.Interfaces
+{
+    /// <summary>
+    /// Persisted user settings. The two timestamps mark the last data and agent pulls and are used
+    /// for incremental syncing.
+    /// </summary>
+    public interface ICoreAppSettings
+    {
+        int MaxRetries { get; } 
+        long LastPullTimestamp { get; set; }
+        long LastAgentPullTimestamp { get; set; }
+        bool EnableAttachmentsOnWifi { get; set; }
+        bool HaveAskedBiometricAuthentication { get; set; }
+        bool EnableBiometricAuthentication { get; set; }
+        PhotoSize PhotoSize { get; set; }
+
+        string AgentName { get; set; }
+        string SponsorName { get; set; }
+        
+    }
+}

@@ -1,0 +1,9 @@
+namespace BelbeLor.Core.Data.Models
+{
+    public class AttachmentUpload
+    {
+        public string FileName { get; set; }
+
+        public string ErrorMessage { get; set; }
+    }
+}

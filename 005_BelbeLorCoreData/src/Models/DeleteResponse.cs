@@ -1,0 +1,7 @@
+namespace BelbeLor.Core.Data.Models
+{
+    public class DeleteResponse
+    {
+        public int Count { get; set; }
+    }
+}

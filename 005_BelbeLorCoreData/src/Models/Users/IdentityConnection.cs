@@ -1,0 +1,7 @@
+namespace BelbeLor.Core.Data.Models.Users
+{
+    public class IdentityConnection
+    {
+        public string Provider { get; set; }
+    }
+}

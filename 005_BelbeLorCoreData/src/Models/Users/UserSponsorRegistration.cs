@@ -1,0 +1,9 @@
+namespace BelbeLor.Core.Data.Models.Users
+{
+    public class UserSponsorRegistration
+    {
+        public string SponsorId { get; set; }
+
+        public string AppLicenseId { get; set; }
+    }
+}

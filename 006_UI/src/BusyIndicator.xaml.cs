@@ -1,0 +1,1 @@
+using System; using Syncfusion.SfBusyIndicator.XForms; using Xamarin.Forms; using Xamarin.Forms.Xaml; namespace BelbeLor.Core.UI.Controls {     [XamlCompilation(XamlCompilationOptions.Compile)]     public partial class BusyIndicator : ContentView     {         public BusyIndicator()         {             InitializeComponent();         }     } }
