@@ -1,12 +1,13 @@
+using Xamarin.Essentials;
 using System.Threading.Tasks;
 
 namespace BelbeLor.Core.Interfaces
 {
+    /// <summary>
+    /// Returns the device's current position through Xamarin.Essentials.
+    /// </summary>
     public interface IGeoLocatorService
     {
-        /// <summary>
-        /// Nullable, so callers must handle a null result before reading coordinates.
-        /// </summary>
-        Task<(double latitude, double longitude)?> GetLocationAsync();
+        Task<Location> GetCurrentPosition();
     }
 }

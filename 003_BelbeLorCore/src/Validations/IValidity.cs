@@ -5,6 +5,11 @@ namespace BelbeLor.Core.Validations
     public interface IValidity : INotifyPropertyChanged
     {
         /// <summary>
+        /// Set by validation code to show whether the current value passed its rules.
+        /// </summary>
+        bool IsValid { get; set; }
+
+        /// <summary>
         /// Returns the new validity; the implementation shown also raises PropertyChanged for its
         /// results.
         /// </summary>
