@@ -1,0 +1,34 @@
+// Stands in for Syncfusion's SfRichTextEditor, which is not served: it keeps its HTML text and raises TextChanged whenever the text changes.
+using System;
+using Xamarin.Forms;
+
+namespace Syncfusion.XForms.RichTextEditor
+{
+    public class SfRichTextEditor : View
+    {
+        public static readonly BindableProperty TextProperty =
+            BindableProperty.Create(nameof(Text), typeof(string), typeof(SfRichTextEditor), null,
+                propertyChanged: (b, o, n) => ((SfRichTextEditor)b).TextChanged?.Invoke(b, new TextChangedEventArgs()));
+
+        public static readonly BindableProperty ShowToolbarProperty =
+            BindableProperty.Create(nameof(ShowToolbar), typeof(bool), typeof(SfRichTextEditor), true);
+
+        public event EventHandler<TextChangedEventArgs> TextChanged;
+
+        public event EventHandler<FormatChangedEventArgs> FormatChanged;
+
+        public string Text
+        {
+            get => (string)GetValue(TextProperty);
+            set => SetValue(TextProperty, value);
+        }
+
+        public string HtmlText => Text;
+
+        public bool ShowToolbar
+        {
+            get => (bool)GetValue(ShowToolbarProperty);
+            set => SetValue(ShowToolbarProperty, value);
+        }
+    }
+}
