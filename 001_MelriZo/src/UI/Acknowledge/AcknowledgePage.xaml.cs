@@ -1,7 +1,6 @@
 using MelriZo.Resx;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BelbeLor.Core.UI.Extensions;
 
 namespace MelriZo.UI.Acknowledge
 {

@@ -1,12 +1,9 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BelbeLor.Core.UI.ViewModels;
-using BelbeLor.Core.UI.Services.Loading;
-using BelbeLor.Core.UI.Services.Navigation;
 using Autofac;
 using Xamarin.Forms.Internals;
 using BelbeLor.Core.UI;
-using BelbeLor.Core.UI.Services.Data;
 
 namespace MelriZo.UI.InAppPurchase
 {

@@ -1,8 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using MelriZo.ViewModels.Encryption;
 
-using BelbeLor.Core.UI.Extensions;
 using System.CodeDom.Compiler;
 
 namespace MelriZo.UI.Encryption.ResetRecovery

@@ -5,14 +5,9 @@ using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.ListView.XForms;
-using BelbeLor.Core.Data.Plugin.Filters;
-using BelbeLor.Core.Data.Plugin.ScrollStates;
 using BelbeLor.Core.UI;
 using BelbeLor.Core.UI.Behaviors;
 using BelbeLor.Core.UI.Controls;
-using BelbeLor.Core.UI.Extensions;
-using BelbeLor.Core.UI.PullToRefresh;
-using BelbeLor.Core.UI.Validation;
 
 namespace MelriZo.UI.Sponsors.Edit
 {
