@@ -21,6 +21,7 @@ using BelbeLor.Core.UI.Controls;
 using Com.OneSignal;
 using Com.OneSignal.Abstractions;
 
+[assembly: Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 namespace MelriZo
 {
     public partial class App : Application

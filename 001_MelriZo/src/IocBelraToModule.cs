@@ -149,7 +149,7 @@ namespace MelriZo
                     {
                        
                         // Only this entry is flagged as the main page.
-                        e.Instance.Register<UI.Main.MainPageViewModel, UI.Main.MainPage>(isMainPage: true);
+                        e.Instance.Register<UI.Main.MainPageViewModel, UI.Main.MainPage>(clearStack: true);
                         e.Instance.Register<UI.About.AboutPageViewModel, UI.About.AboutPage>();
                         // The middle type argument is the parameter the page receives when
                         // navigated to, here a callback to run.

@@ -2,7 +2,6 @@ using AutoMapper;
 using BelbeLor.Core.Data.Models;
 using MelriZo.UI.Sponsors.Edit;
 using MelriZo.UI.Sponsors.Find;
-using MelriZo.WebServices.ResultModels;
 
 namespace MelriZo
 {

@@ -1,6 +1,3 @@
-using Android.Content;
-using Android.Content.Res;
-using Android.Icu.Text;
 using MelriZo.Droid.Services;
 using MelriZo.Services.Interfaces;
 

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using MelriZo.Services.Interfaces;
 using Microsoft.AppCenter.Analytics;
 
+[assembly: Xamarin.Forms.Dependency(typeof(MelriZo.Services.AppCenterAppAnalyticsService))]
 namespace MelriZo.Services
 {
     /// <summary>

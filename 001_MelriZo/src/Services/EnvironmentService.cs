@@ -20,7 +20,7 @@ namespace MelriZo.Services
         /// </summary>
         public override async Task Initialize()
         {
-            await LoadConfigFromApi("https://api.appbackend.example/api", appVersionService.Version);
+            await LoadConfigFromApi(System.Environment.GetEnvironmentVariable("MELRIZO_CONFIG_URL") ?? "https://api.appbackend.example/api", appVersionService.Version);
         }
     }
 }

@@ -368,7 +368,7 @@ namespace MelriZo.Services
 
                     foreach (var attachment in attachments)
                     {
-                        if (attachment.Type == UI.Edit.Attachments.FileTypes.Image)
+                        if (attachment.Type == UI.Edit.Attachments.AttachmentItemType.Image)
                         {
                             // images only for now
                             var filePath = fileStorage.GetAttachmentFilePath(attachment.Filename);

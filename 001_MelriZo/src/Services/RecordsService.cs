@@ -6,7 +6,6 @@ using Com.OneSignal;
 using MelriZo.Models.Dtos;
 using MelriZo.Models.Enums;
 using MelriZo.Models.Interfaces;
-using MelriZo.Services.Config;
 using MelriZo.Services.Interfaces;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;

@@ -1,9 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using MelriZo.Services.Config;
 using MelriZo.Services.Interfaces;
-using MelriZo.UI.Config;
 using MelriZo.UI.Scan;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;

@@ -1,6 +1,13 @@
 namespace MelriZo.Services.Interfaces
 {
     /// <summary>
+    /// Marks a view model that the navigation service can show as a page.
+    /// </summary>
+    public interface IPageViewModel
+    {
+    }
+
+    /// <summary>
     /// Extends the non-generic IPageViewModel, so parameterised view models can also be used where
     /// a plain page view model is expected.
     /// </summary>

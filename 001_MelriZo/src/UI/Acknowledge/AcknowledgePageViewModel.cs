@@ -2,8 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Com.OneSignal;
-using MelriZo.Common.Models.AppEnvironment;
-using MelriZo.Data.Interfaces;
 using MelriZo.Services.Interfaces;
 using MelriZo.UI.Web;
 using Xamarin.Forms;

@@ -1,9 +1,6 @@
 using System;
 using Autofac;
 using MelriZo.Services;
-using MelriZo.UI.Audio;
-using MelriZo.UI.Help;
-using MelriZo.UI.Login;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BelbeLor.Core;

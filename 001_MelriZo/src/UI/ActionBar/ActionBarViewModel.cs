@@ -1,10 +1,7 @@
-using MelriZo.Data.Models;
 using MelriZo.Services;
 using MelriZo.Services.Interfaces;
-using MelriZo.UI.Help;
 using MelriZo.UI.PdfViewer;
 using MelriZo.UI.PrintOptions;
-using MelriZo.UI.Welcome;
 using Microsoft.AppCenter.Crashes;
 using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Pages;
@@ -65,7 +62,7 @@ namespace MelriZo.UI.ActionBar
                 };
                 // FormsHelpFilename is read when the viewer loads the stream, so a value set after
                 // this command runs but before loading is the one used.
-                options.LoadPdfStream = async () => await options.LoadPdfFromUrl($"https://files.example/public/{FormsHelpFilename}");
+                options.LoadPdfStream = async () => await options.LoadPdfFromUrl($"{Environment.GetEnvironmentVariable("MELRIZO_FILES_URL") ?? "https://files.example/public"}/{FormsHelpFilename}");
                 appAnalyticsService.LogEvent("show_forms_help", "filename", FormsHelpFilename);
                 navigationService.Navigate<PdfViewerPageViewModel, PdfViewerOptions>(options);
 

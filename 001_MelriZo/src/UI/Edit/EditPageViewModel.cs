@@ -8,16 +8,13 @@ using MelriZo.Models;
 using MelriZo.Models.Dtos;
 using MelriZo.Models.Enums;
 using MelriZo.Models.Interfaces;
-using MelriZo.Navigation.Parameters;
 using MelriZo.Services.Interfaces;
 using MelriZo.UI.Edit.List;
 using MelriZo.UI.Edit.RichText;
 using MelriZo.UI.Edit.Views;
 using MelriZo.UI.Edit.YesNo;
 using MelriZo.UI.PdfViewer;
-using MelriZo.Utils;
 using Microsoft.AppCenter.Crashes;
-using Microsoft.AppCenter.Crashes.Models;
 using Rg.Plugins.Popup.Contracts;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -27,10 +24,11 @@ using BelbeLor.Core.Data.Models;
 using BelbeLor.Core.Interfaces;
 using BelbeLor.Core.UI.Interfaces;
 using BelbeLor.Core.UI.ViewModels;
-using Resx = MelriZo.Resx.AppResources;
 
 namespace MelriZo.UI.Edit
 {
+    using Resx = MelriZo.Resx.AppResources;
+
     /// <summary>
     /// Edit screen for one record: builds one editor per stored field, tracks edits through each
     /// editor's "Value" change, and saves the record when the page disappears or Back is pressed.
@@ -83,7 +81,7 @@ namespace MelriZo.UI.Edit
             HelpCommand = new Command(() =>
             {
                 var options = new PdfViewerOptions { LoadPdfBusyMessage = "Loading help, please wait...", LoadPdfErrorMessage = "An unexpected error occurred while loading help." };
-                options.LoadPdfStream = async () => await options.LoadPdfFromUrl("https://files.example/public/Help_Forms.pdf");
+                options.LoadPdfStream = async () => await options.LoadPdfFromUrl((System.Environment.GetEnvironmentVariable("MELRIZO_FILES_URL") ?? "https://files.example/public") + "/Help_Forms.pdf");
                 appAnalyticsService.LogEvent("show_forms_help");
                 navigationService.Navigate<PdfViewerPageViewModel, PdfViewerOptions>(options, true);
             });

@@ -4,7 +4,6 @@ using MelriZo.Services;
 using MelriZo.Services.Interfaces;
 using MelriZo.UI.InAppPurchase;
 using MelriZo.UI.PdfViewer;
-using MelriZo.UI.Records.Details;
 using MelriZo.UI.Registration.User;
 using MelriZo.UI.Signin;
 using MelriZo.UI.Sponsors.Edit;
@@ -127,7 +126,7 @@ namespace MelriZo.UI.Main
 				// command runs.
 				options.LoadPdfStream = async () =>
 				{
-					return await options.LoadPdfFromUrl("https://files-host.example/public/Help.pdf");
+					return await options.LoadPdfFromUrl((Environment.GetEnvironmentVariable("MELRIZO_FILES_URL") ?? "https://files-host.example/public") + "/Help.pdf");
 				};
 
 				navigationService.Navigate<PdfViewerPageViewModel, PdfViewerOptions>(options);

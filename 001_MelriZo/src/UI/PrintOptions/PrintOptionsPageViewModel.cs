@@ -39,7 +39,7 @@ namespace MelriZo.UI.PrintOptions
                 // The dialog is closed first and awaited so the viewer page is not opened while
                 // the popup is still on screen.
                 await popupNavigation.PopAsync(true);
-                navigationService.Navigate<PdfViewerPageViewModel, PdfViewerOptions>(options, navBackByPdfViewer: true);
+                navigationService.Navigate<PdfViewerPageViewModel, PdfViewerOptions>(options);
             });
         }
 

@@ -4,6 +4,7 @@ using Plugin.SimpleAudioPlayer;
 using System;
 using System.Reflection;
 using System.Threading.Tasks;
+using Xamarin.CommunityToolkit.Markup;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using BelbeLor.Core;

@@ -7,7 +7,6 @@ namespace MelriZo.UI.Settings
     using Xamarin.Forms.Xaml;
     
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("UI/Settings/SettingsPage.xaml")]
     public partial class SettingsPage : ContentPage
     {
 		/// <summary>

@@ -58,7 +58,9 @@ namespace MelriZo.UI.UserProfile
                 Profile.PostalCode = PostalCode.Value;
                 // Name and email are copied onto the current user too, so other screens see the
                 // edit without reloading the profile.
-                userDataService.CurrentUser.Name = Profile.Name;
+                userDataService.CurrentUser.FirstName = Profile.Name;
+                userDataService.CurrentUser.MiddleInitial = null;
+                userDataService.CurrentUser.LastName = null;
                 userDataService.CurrentUser.Email = Profile.Email;
                 // Only runs after all four rules pass; on any empty field nothing is written and
                 // false is returned.

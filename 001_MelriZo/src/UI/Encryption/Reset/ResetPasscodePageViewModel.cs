@@ -198,7 +198,7 @@ namespace MelriZo.UI.Encryption.Reset
             // blank label.
             switch (PasswordChecker.GetPasswordStrength(EncryptionPasscode.Value))
             {
-                case PasswordStrength.SomewhatWeak:
+                case PasswordStrength.VeryWeak:
                     newPasswordStrength = "Very Weak";
                     break;
                 case PasswordStrength.Weak:
@@ -210,7 +210,7 @@ namespace MelriZo.UI.Encryption.Reset
                 case PasswordStrength.Strong:
                     newPasswordStrength = "Strong";
                     break;
-                case PasswordStrength.Excellent:
+                case PasswordStrength.VeryStrong:
                     newPasswordStrength = "Very Strong";
                     break;
                 default:

@@ -1,21 +1,11 @@
-using MelriZo.Resources;
 using MelriZo.Services.Interfaces;
-using MelriZo.Services.Implementations;
 using System;
-using BelbeLor.Core.Data.Implementations.Services;
-using BelbeLor.Core.Data.Interfaces.Services;
 using BelbeLor.Core.UI.ViewModels;
 using BelbeLor.Core.Validations;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Autofac;
-using MelriZo.Services.Implementations.Data;
 using System.Net.Http.Headers;
-using MelriZo.UI.Account.ProfileCategories;
-using MelriZo.UI.Asset.AddEdit;
-using MelriZo.UI.Login.Loading;
-using MelriZo.UI.ShellSearch;
-using MelriZo.UI.Encryption.SetPasscode;
 using MelriZo.UI.Encryption.SetRecovery;
 
 namespace MelriZo.UI.Encryption.ResetRecovery

@@ -49,7 +49,7 @@ namespace MelriZo.UI.Encryption.SetPhrase
                             SecurityPasscodeCompleted = this.Parameter
                         };
 
-                        navigationService.Navigate<SetRecoveryPageViewModel, SetRecoveryPageOptions>(recoveryActionPageOptions, wrapInNavigationPage: true);
+                        navigationService.Navigate<SetRecoveryPageViewModel, SetRecoveryPageOptions>(recoveryActionPageOptions);
                     }
                 }
                 catch (Exception ex)

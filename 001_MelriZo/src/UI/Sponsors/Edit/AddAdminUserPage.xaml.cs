@@ -1,6 +1,5 @@
 using System;
 using MelriZo.UX;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

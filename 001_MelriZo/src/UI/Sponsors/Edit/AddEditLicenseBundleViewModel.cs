@@ -5,7 +5,6 @@ using BelbeLor.Core.UI.Interfaces;
 using BelbeLor.Core.Data.Interfaces;
 using BelbeLor.Core.Validations;
 using System.Windows.Input;
-using BelbeLor.Core.Validations.Rules;
 using Xamarin.Forms;
 using AutoMapper;
 using System.Linq;

@@ -16,7 +16,7 @@ namespace MelriZo.UI.Sponsors.Edit
         /// </summary>
         EditSponsorPageViewModel ViewModel => BindingContext as EditSponsorPageViewModel;
 
-        async void SfTabView_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        async void SfTabView_OnSelectionChanged(object sender, Syncfusion.XForms.TabView.SelectionChangedEventArgs e)
         {
             // Cases follow the XAML tab order: 0 details, 1 logo, 2 admin users, 3 licence
             // bundles. Reordering tabs requires renumbering here; index 0 loads nothing on

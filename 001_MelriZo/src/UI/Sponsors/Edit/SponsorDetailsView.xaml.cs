@@ -1,4 +1,3 @@
-using MelriZo.UI.Main.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using AutoMapper;
 using Microsoft.AppCenter.Crashes;
+using Nito.Mvvm;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -56,7 +57,7 @@ namespace MelriZo.UI.Sponsors.Find
             BackCommand = navigationService.BackCommand;
             // Each run flips the panel between shown and hidden.
             ShowSearchCommand = new Command(() => { ShowSearchOptions = !ShowSearchOptions; });
-            ItemTappedCommand = new Command<ItemTappedEventArgs>(OnItemTapped);
+            ItemTappedCommand = new Command<Syncfusion.ListView.XForms.ItemTappedEventArgs>(OnItemTapped);
             SearchWithLocationCommand = new Command(() =>
             {
                 // An empty or null address means a search around the current position. Any typed
@@ -77,7 +78,7 @@ namespace MelriZo.UI.Sponsors.Find
 
         public Command SearchWithLocationCommand { get; }
 
-        public Command<ItemTappedEventArgs> ItemTappedCommand { get; set; }
+        public Command<Syncfusion.ListView.XForms.ItemTappedEventArgs> ItemTappedCommand { get; set; }
 
         #endregion
 
@@ -199,7 +200,7 @@ namespace MelriZo.UI.Sponsors.Find
         protected override async Task LoadPage()
         {
             var status = await CrossPermissions.Current.CheckPermissionStatusAsync<LocationPermission>();
-            if (status != PermissionStatus.Granted)
+            if (status != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
             {
                 // The explanation is shown only when the platform reports that a rationale should
                 // be given. Otherwise the system prompt appears directly.
@@ -215,7 +216,7 @@ namespace MelriZo.UI.Sponsors.Find
                 status = await CrossPermissions.Current.RequestPermissionAsync<LocationPermission>();
             }
 
-            if (status == PermissionStatus.Granted)
+            if (status == Plugin.Permissions.Abstractions.PermissionStatus.Granted)
             {
                 var location = await geoLocatorService.GetCurrentPosition();
                 if (location != null)
@@ -237,7 +238,7 @@ namespace MelriZo.UI.Sponsors.Find
 
         }
 
-        private async void OnItemTapped(ItemTappedEventArgs eventArgs)
+        private async void OnItemTapped(Syncfusion.ListView.XForms.ItemTappedEventArgs eventArgs)
         {
             var item = eventArgs.ItemData;
 

@@ -64,7 +64,7 @@ namespace MelriZo.UI.Sponsors.List
                         }
                     });
             AddSponsorCommand = new Command(() => { navigationService.Navigate<FindSponsorPageViewModel>(true); });
-            SponsorTappedCommand = new Command<ItemTappedEventArgs>(
+            SponsorTappedCommand = new Command<Syncfusion.ListView.XForms.ItemTappedEventArgs>(
                 (eventArgs) =>
                 {
                     // ItemData is cast with as, so a tapped item that is not a Sponsor is passed

@@ -1,0 +1,19 @@
+using Xamarin.Forms;
+
+namespace MelriZo.UX
+{
+    /// <summary>
+    /// Entry with a Padding between its border and its text, for a platform renderer to apply.
+    /// </summary>
+    public class UxEntry : Entry
+    {
+        public static readonly BindableProperty PaddingProperty =
+            BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(UxEntry), default(Thickness));
+
+        public Thickness Padding
+        {
+            get => (Thickness)GetValue(PaddingProperty);
+            set => SetValue(PaddingProperty, value);
+        }
+    }
+}
