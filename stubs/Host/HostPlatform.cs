@@ -63,6 +63,13 @@ namespace MelriZo.Host
                     return;
                 }
 
+                if (loop != null)
+                {
+                    // A phone starts an app in a new process: the messages the last app subscribed to end with it.
+                    typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+                    registered = false;
+                }
+
                 LoadAppAssemblies();
                 loop = new MainLoop(AfterMessage);
                 Device.PlatformServices = new PlatformServices(loop);

@@ -47,7 +47,7 @@ namespace MelriZo.Services
         /// </summary>
         public async Task UpdateCount()
         {
-            var items = await informationCloudDataService.GetList();
+            var items = await informationCloudDataService.GetList() ?? new List<Information>();
             foreach (var category in categories)
             {
                 SetCount(category, items);
