@@ -215,7 +215,7 @@ namespace BelbeLor.Core.Services
                     if (!File.Exists(thumbFile))
                     {
                         // Encrypted images are first decrypted beside the encrypted file, and the
-                        // thumbnail is built from that plain copy, which stays on disk.
+                        // thumbnail is built from that plain copy, which is then deleted.
                         if (IsEncryptedFile(filename))
                         {
                             var encFile = GetAttachmentFilePath(filename);
@@ -232,6 +232,11 @@ namespace BelbeLor.Core.Services
                         await ImageService.Instance.InvalidateCacheEntryAsync(thumbFile, CacheType.All, true);
 
                         var thumbnail = ImageHelper.GenerateThumbnail(decryptedFilename, thumbFile);
+
+                        if (IsEncryptedFile(filename))
+                        {
+                            FileHelper.DeleteFile(decryptedFilename);
+                        }
 
                         return thumbnail;
                     }
@@ -316,6 +321,7 @@ namespace BelbeLor.Core.Services
         public void DeletePicture(string filename)
         {
             ImageHelper.DeletePicture(filename);
+            DeletePictureThumbnail(filename);
         }
 
         public async Task SaveAgentLogo(string filename)

@@ -11,5 +11,11 @@ namespace MelriZo.UI.VideoViewer
         /// ViewModelBehavior.
         /// </summary>
         public VideoViewerPage() => InitializeComponent();
+
+        protected override void OnDisappearing()
+        {
+            (BindingContext as VideoViewerPageViewModel).DeleteDecryptedFile();
+            base.OnDisappearing();
+        }
     }
 }
