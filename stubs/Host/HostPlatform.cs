@@ -73,6 +73,10 @@ namespace MelriZo.Host
                 LoadAppAssemblies();
                 loop = new MainLoop(AfterMessage);
                 Device.PlatformServices = new PlatformServices(loop);
+                // An animation the last app left running stopped with its loop: the new app ticks on a ticker of its own.
+                Ticker.SetDefault(new LoopTicker());
+                // The pages of the last app went with it: they hear no Disappearing from the new one.
+                Shown.Clear();
                 Device.Info = new PhoneInfo();
                 Device.SetIdiom(TargetIdiom.Phone);
                 if (!registered)

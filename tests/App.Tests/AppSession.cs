@@ -205,8 +205,9 @@ public sealed class AppSession : IAsyncDisposable
 
     private static async Task StopApp()
     {
-        // The data services keep their caches in static fields, as a phone keeps them for one user.
-        foreach (var cache in AppIocSetup.Container?.Resolve<IEnumerable<ICachedDataService>>() ?? [])
+        // The data services keep their caches in static fields, as a phone keeps them for one user; the app's
+        // counts are dropped first, as recounting them fills the records cache again.
+        foreach (var cache in (AppIocSetup.Container?.Resolve<IEnumerable<ICachedDataService>>() ?? []).Reverse())
         {
             await cache.ClearCache();
         }

@@ -118,10 +118,9 @@ namespace MelriZo.Services
 
             CreateDocument();
             headers.Push(title);
-            // currentHeaderDepth is never reset by CreateDocument. Each call here raises it by
-            // one, which pushes later heading levels down.
             currentHeaderDepth++;
             PrintHeaders();
+            currentHeaderDepth--;
             await PrintFormRecord(formRecord);
             
             return RenderPdfStream();
@@ -380,6 +379,8 @@ namespace MelriZo.Services
                                 FileStream fileStream = File.OpenRead(newFilePath);
                                 MemoryStream imageMemoryStream = new MemoryStream();
                                 await fileStream.CopyToAsync(imageMemoryStream);
+                                fileStream.Dispose();
+                                File.Delete(newFilePath);
 
                                 AddImageToSection(currentSection, imageMemoryStream);
                             }

@@ -179,8 +179,8 @@ namespace MelriZo.UI.ActionBar
             set
             {
                 audioPlayStatus = value;
-                // The button is hidden only for DoNotAutoPlay and shown for every other status.
-                ShowAudioHelpButton=value!=AudioPlayStatus.DoNotAutoPlay;
+                // The button is hidden only when there is no audio and shown for every other status.
+                ShowAudioHelpButton=value!=AudioPlayStatus.NoAudio;
                 // Every status other than DoNotAutoPlay and Playing shows the muted icon.
                 AudioHelpButtonIcon=value switch
                 {

@@ -300,6 +300,7 @@ namespace MelriZo.UI.Edit
                         }
                         this.appAnalyticsService.LogEvent("delete_form", "Name", this.category.Title);
                         await this.recordsService.DeleteRecord(Parameter);
+                        this.isDirty = false;
                         this.navigationService.Back();
                     }, "Deleting information...", true, Resx.DeleteInformationError);
                 }

@@ -31,7 +31,7 @@ namespace MelriZo.UI.List
         /// fills Records.
         /// </summary>
         public bool IsNotEmpty => Records?.Count > 0;
-        public ObservableCollection<ListRecordViewModel> Records { get; private set; }
+        public ObservableCollection<ListRecordViewModel> Records { get; set; }
 
         private bool alreadyLoaded;
 
