@@ -1,6 +1,7 @@
-// Stands in for Syncfusion's SfListView, which is not served: a row per item from ItemTemplate, kept in step with ItemsSource, a footer, ItemTapped on a row tap.
+// Stands in for Syncfusion's SfListView, which is not served: a row per item from ItemTemplate, kept in step with ItemsSource, a footer, ItemTapped on a row tap, ItemHolding on a row held.
 using System;
 using System.Collections;
+using System.Linq;
 using Xamarin.Forms;
 
 namespace Syncfusion.ListView.XForms
@@ -108,6 +109,17 @@ namespace Syncfusion.ListView.XForms
                 {
                     value.ListView = this;
                 }
+            }
+        }
+
+        /// <summary>
+        /// A finger held on the row of the item raises ItemHolding.
+        /// </summary>
+        public void HoldRow(object item)
+        {
+            if (rows.Children.Any(row => Equals(row.BindingContext, item)))
+            {
+                ItemHolding?.Invoke(this, new ItemHoldingEventArgs { ItemData = item });
             }
         }
 

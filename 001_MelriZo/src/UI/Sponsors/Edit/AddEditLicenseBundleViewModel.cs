@@ -90,7 +90,7 @@ namespace MelriZo.UI.Sponsors.Edit
                 BusyMessage = "Saving sponsor license bundle...";
                 // If either field is invalid, nothing is sent, the popup stays open, and finally
                 // still clears IsBusy.
-                if (comment.IsValid && quantity.IsValid)
+                if (comment.Validate() & quantity.Validate())
                 {
                     if (Id == null)
                     {

@@ -35,8 +35,8 @@ namespace MelriZo.UI.Sponsors.Edit
             }
 
             var item = e.ItemData;
-            // Items other than AgentAdminUser are ignored, so no action sheet appears for them.
-            if (!(item is AgentAdminUser userToEdit))
+            // Items other than SponsorAdminUser are ignored, so no action sheet appears for them.
+            if (!(item is SponsorAdminUser userToEdit))
             {
                 return;
             }

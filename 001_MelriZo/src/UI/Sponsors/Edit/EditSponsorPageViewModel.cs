@@ -492,7 +492,7 @@ namespace MelriZo.UI.Sponsors.Edit
         /// </summary>
         /// <param name="user"></param>
         /// <returns></returns>
-        public async Task DeleteAdminUser(AgentAdminUser user)
+        public async Task DeleteAdminUser(SponsorAdminUser user)
         {
             await dialogService.ShowConfirmation(
                 string.Format(MelriZo.Resx.AppResources.ConfirmRemoveSponsorAdmin, user.Name),
@@ -677,7 +677,7 @@ namespace MelriZo.UI.Sponsors.Edit
                     }
 
                     // Save the sponsor logo image to external storage
-                    await this.fileStorage.SaveAgentLogo(savedPhotoFileName);
+                    await this.fileStorage.SaveSponsorLogo(savedPhotoFileName);
 
                     // The editing name is cleared before the upload, so a failed upload is not
                     // retried on the next save unless a new logo is picked.
