@@ -203,6 +203,10 @@ public sealed class AppSession : IAsyncDisposable
         return File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
     }
 
+    /// <summary>The server's record of a user, by e-mail (this session's user by default).</summary>
+    public JProperty ServerUser(string email = null) =>
+        ServerHolds("users").Properties().Single(u => (string)u.Value["Email"] == (email ?? Email));
+
     private static async Task StopApp()
     {
         // The data services keep their caches in static fields, as a phone keeps them for one user; the app's

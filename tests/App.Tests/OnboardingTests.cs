@@ -20,8 +20,7 @@ namespace App.Tests;
 
 public class OnboardingTests
 {
-    private static JObject User(AppSession session) =>
-        (JObject)session.ServerHolds("users").Properties().Single(u => (string)u.Value["Email"] == session.Email).Value;
+    private static JObject User(AppSession session) => (JObject)session.ServerUser().Value;
 
     // The prompt takes any passcode whose decrypt of the wrapped key does not throw, which a wrong one passes
     // about once in sixteen; a wrong passcode is picked that the stored keys reject.

@@ -82,7 +82,7 @@ public class SponsorsTests : IDisposable
         await AppSession.Do(() => Find<SfListView>(Find<AdminUsersView>(page)).HoldRow(edit.AdminUsers.Single(u => u.Email == other)));
 
         await AppSession.Until(() => edit.AdminUsers.Count == 1);
-        Assert.Equal(session.ServerHolds("users").Properties().Single(u => (string)u.Value["Email"] == session.Email).Name, (string)session.ServerHolds("admins").Properties().Single().Value.Single());
+        Assert.Equal(session.ServerUser().Name, (string)session.ServerHolds("admins").Properties().Single().Value.Single());
 
         await SelectTabAsync(session, 3);
         await AppSession.Do(() => edit.AddLicenseBundleCommand.Execute(null));
@@ -301,7 +301,7 @@ public class SponsorsTests : IDisposable
     {
         using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
         await http.GetAsync($"{session.ServerUrl}/authorize?client_id=melrizo-app&redirect_uri=app%3A%2F%2Fback&login_hint={Uri.EscapeDataString(email)}");
-        return session.ServerHolds("users").Properties().Single(u => (string)u.Value["Email"] == email).Name;
+        return session.ServerUser(email).Name;
     }
 
     private static string[] Outbox(AppSession session, string kind) =>

@@ -14,7 +14,7 @@ namespace BelbeLor.Core.UI.Services
         /// </summary>
         public async Task<MediaFile> RecordVideo()
         {
-            if (CrossMedia.Current.IsCameraAvailable && CrossMedia.Current.IsTakeVideoSupported)
+            if (CanTakeVideo)
             {
                 var cameraStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
                 var storageStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
