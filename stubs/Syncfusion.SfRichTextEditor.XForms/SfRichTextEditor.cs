@@ -1,4 +1,4 @@
-// Stands in for Syncfusion's SfRichTextEditor, which is not served: it keeps its HTML text and raises TextChanged whenever the text changes.
+// Stands in for Syncfusion's SfRichTextEditor, which is not served: it keeps its HTML text and raises TextChanged whenever the text changes, except for the first fill of the empty editor.
 using System;
 using Xamarin.Forms;
 
@@ -8,10 +8,12 @@ namespace Syncfusion.XForms.RichTextEditor
     {
         public static readonly BindableProperty TextProperty =
             BindableProperty.Create(nameof(Text), typeof(string), typeof(SfRichTextEditor), null,
-                propertyChanged: (b, o, n) => ((SfRichTextEditor)b).TextChanged?.Invoke(b, new TextChangedEventArgs()));
+                propertyChanged: (b, o, n) => ((SfRichTextEditor)b).OnTextChanged());
 
         public static readonly BindableProperty ShowToolbarProperty =
             BindableProperty.Create(nameof(ShowToolbar), typeof(bool), typeof(SfRichTextEditor), true);
+
+        private bool filled;
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
 
@@ -29,6 +31,16 @@ namespace Syncfusion.XForms.RichTextEditor
         {
             get => (bool)GetValue(ShowToolbarProperty);
             set => SetValue(ShowToolbarProperty, value);
+        }
+
+        private void OnTextChanged()
+        {
+            if (filled)
+            {
+                TextChanged?.Invoke(this, new TextChangedEventArgs());
+            }
+
+            filled = true;
         }
     }
 }

@@ -243,9 +243,19 @@ public class RecordsTests
         await AppSession.Do(() => last.OpenCommand.Execute(null));
         await session.WaitForPage<TilesPage>();
         var tiles = await AppSession.ViewModel<TilesPageViewModel>();
-        edit = await Open(session, tiles.Tiles.Tiles.Single(t => t.Id == CategoryId.LovedOnes).OpenCommand);
+        var lovedOnes = tiles.Tiles.Tiles.Single(t => t.Id == CategoryId.LovedOnes);
+        edit = await Open(session, lovedOnes.OpenCommand);
         var letter = await Find<SfRichTextEditor>();
         Assert.Equal("To my loved ones,", letter.Text);
+
+        // Left untouched, the default letter is not stored.
+        await AppSession.Do(() => edit.BackCommand.Execute(null));
+        await session.WaitForPage<TilesPage>();
+        await Task.Delay(500);
+        Assert.Equal(0, lovedOnes.Count);
+        Assert.Single(Records(session));
+        edit = await Open(session, lovedOnes.OpenCommand);
+        letter = await Find<SfRichTextEditor>();
         await AppSession.Do(() =>
         {
             letter.Text = "<p>Dear all,</p><p>be kind &amp; brave.</p>";
