@@ -96,10 +96,12 @@ namespace BelbeLor.Core.Cryptography
                 }
                 catch (CryptographicException)
                 {
-                    using (var csAll = new CryptoStream(ms, aes.CreateDecryptor(), CryptoStreamMode.Write))
+                    using (var msAll = new MemoryStream())
+                    using (var csAll = new CryptoStream(msAll, aes.CreateDecryptor(), CryptoStreamMode.Write))
                     {
                         csAll.Write(dataToDecryptBytes, 0, dataToDecryptBytes.Length);
                         csAll.FlushFinalBlock();
+                        return Encoding.UTF8.GetString(msAll.ToArray());
                     }
                 }
 

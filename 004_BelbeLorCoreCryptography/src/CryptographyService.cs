@@ -33,10 +33,11 @@ namespace BelbeLor.Core.Cryptography
 
             fsOutputFile.Write(salt, 0, salt.Length);
             var cs = new CryptoStream(fsOutputFile, aes.CreateEncryptor(), CryptoStreamMode.Write);
+            FileStream fsInputFile = null;
 
             try
             {
-                var fsInputFile = File.OpenRead(filename);
+                fsInputFile = File.OpenRead(filename);
 
                 var buff = new byte[FileBufferSize];
 
@@ -51,9 +52,11 @@ namespace BelbeLor.Core.Cryptography
             catch (Exception ex)
             {
                 var exMessage = ex.Message;
+                throw;
             }
             finally
             {
+                fsInputFile?.Close();
                 cs.Close();
                 fsOutputFile.Close();
             }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using BelbeLor.Core.Cryptography;
@@ -17,10 +18,19 @@ public class CryptographyTests
     [Fact]
     public void TextAndFileRoundTripThroughTheService()
     {
-        var service = new CryptographyService(new Config());
+        var config = new Config();
+        var service = new CryptographyService(config);
         var encrypted = service.Encrypt("récord ✓");
         Assert.DoesNotContain("cord", encrypted);
         Assert.Equal("récord ✓", service.Decrypt(encrypted));
+
+        // A text stored without the salt fails the salted read as a rule and is then read whole.
+        var texts = Enumerable.Range(0, 8).Select(i => $"{i} older text of forty or so letters").ToList();
+        using (var aes = CryptographyHelper.GetAesCryptoService(config.EncryptionKey, config.IV))
+        {
+            var read = texts.Select(t => service.Decrypt(Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(Encoding.UTF8.GetBytes(t), 0, Encoding.UTF8.GetByteCount(t))))).ToList();
+            Assert.Contains(read, texts.Contains);
+        }
 
         var dir = Directory.CreateTempSubdirectory().FullName;
         var data = RandomNumberGenerator.GetBytes(3 * 1048576 + 7);
@@ -28,6 +38,7 @@ public class CryptographyTests
         service.EncryptFile(Path.Combine(dir, "plain"), Path.Combine(dir, "plain.aes"));
         service.DecryptFile(Path.Combine(dir, "plain.aes"), Path.Combine(dir, "back"));
         Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "back")));
+        Assert.Throws<FileNotFoundException>(() => service.EncryptFile(Path.Combine(dir, "missing"), Path.Combine(dir, "missing.aes")));
     }
 
     [Fact]
