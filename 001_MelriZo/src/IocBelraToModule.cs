@@ -41,7 +41,7 @@ namespace MelriZo
             // Register services.
             builder.RegisterType<AppSettings>().As<IAppSettings>().As<ICryptographyConfig>().As<ICoreAppSettings>().As<ILogoutHandler>().
                 SingleInstance().
-                OnActivated(async e => await e.Instance.Initialize());
+                OnActivated(e => e.Instance.Initialize().GetAwaiter().GetResult());
 
             // Register IPopupNavigation for injection
             builder.RegisterInstance(PopupNavigation.Instance).As<IPopupNavigation>().ExternallyOwned();
@@ -79,7 +79,7 @@ namespace MelriZo
             }).As<IBiometricService>();
 
             // Any exception while resolving the config or building the service is reported to App
-            // Center, and the delegate then returns null.
+            // Center and passed on to the resolve.
             builder.Register<CryptographyService>(ctx =>
             {
                 try
@@ -90,11 +90,8 @@ namespace MelriZo
                 catch (Exception ex)
                 {
                     Crashes.TrackError(ex);
+                    throw;
                 }
-
-                // Autofac does not accept null from a delegate registration, so this line causes a
-                // DependencyResolutionException at resolve time.
-                return null;
             }).As<ICryptographyService>();
             // Both key services are transient, so each consumer gets its own instance.
             builder.RegisterType<UserEncryptionKeysDataService>().

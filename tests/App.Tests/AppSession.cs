@@ -80,6 +80,13 @@ public sealed class AppSession : IAsyncDisposable
         await StartApp();
     }
 
+    /// <summary>Closes the app and starts it again on the same device.</summary>
+    public async Task RestartAsync()
+    {
+        await StopApp();
+        await StartApp();
+    }
+
     /// <summary>The view model of the page the user sees.</summary>
     public static Task<T> ViewModel<T>() => HostPlatform.InvokeAsync(() => (T)Shown.BindingContext);
 

@@ -111,7 +111,7 @@ public class AttachmentsTests
         await using var session = await AppSession.Start();
         await session.OnboardAsync();
         await session.SubscribeAsync();
-        var (_, field) = await OpenPetRecord(session, tileOpensNewRecord: true);
+        var (edit, field) = await OpenPetRecord(session, tileOpensNewRecord: true);
         var (picture, clip) = (Jpeg(), Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray());
         Gallery.Enqueue(Write(session, "IMG_2.jpg", picture));
         await AppSession.Do(() => field.AddImageCommand.Execute(null));
@@ -140,6 +140,31 @@ public class AttachmentsTests
         await AppSession.Do(() => video.BackCommand.Execute(null));
         await session.WaitForPage<EditPage>();
         Assert.Equal(stored, Directory.GetFiles(Files(session)).Order());
+
+        // Two picked PDFs of the same name are both kept, and the preview reads each document.
+        var passport = "%PDF-1.4 pet passport"u8.ToArray();
+        foreach (var folder in new[] { "home", "vet" })
+        {
+            Directory.CreateDirectory(Path.Combine(session.AppData, folder));
+            PickedFiles.Enqueue(Write(session, Path.Combine(folder, "passport.pdf"), passport));
+            await AppSession.Do(() => field.AddFileCommand.Execute(null));
+        }
+
+        await AppSession.Until(() => field.Attachments.Count == 4);
+        await AppSession.Do(() => edit.BackCommand.Execute(null));
+        await session.WaitForPage<ListPage>();
+        await AppSession.Do(() => ((ListPageViewModel)AppSession.Shown.BindingContext).BackCommand.Execute(null));
+        await session.WaitForPage<MainPage>();
+
+        // The closed form's attachments rotate no more.
+        var shown = field.CurrentItem;
+        await Task.Delay(11000);
+        Assert.Same(shown, field.CurrentItem);
+        (_, field) = await OpenPetRecord(session, tileOpensNewRecord: false);
+        await AppSession.Until(() => field.Attachments.Count == 4 && field.Attachments[3].PdfDocumentStream != null);
+        var preview = new MemoryStream();
+        field.Attachments[3].PdfDocumentStream.CopyTo(preview);
+        Assert.Equal(passport, preview.ToArray());
     }
 
     /// <summary>Opens the Pet tile: with no record it opens a new one; else the list, and the first record in it.</summary>

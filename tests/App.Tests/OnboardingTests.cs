@@ -91,7 +91,10 @@ public class OnboardingTests
         await session.SubscribeAsync();
         var dataKey = (string)session.DeviceHolds("securestorage")["SymmetricDataKey"];
 
+        // The app closed at the passcode prompt asks for the passcode again when it starts.
         await session.NewDeviceAsync();
+        await session.WaitForPage<SecurityPasscodePromptPage>();
+        await session.RestartAsync();
         var failed = 0;
         MessagingCenter.Subscribe<SecurityPasscodePromptPageViewModel>(session, "security-passcode-attempt-failed", _ => failed++);
         await session.UnlockAsync(WrongPasscode(session));

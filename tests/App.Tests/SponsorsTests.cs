@@ -111,7 +111,7 @@ public class SponsorsTests : IDisposable
         await SelectTabAsync(session, 2);
         await AddAdminAsync(session, edit, session.Email);
         await SelectTabAsync(session, 3);
-        await AddBundleAsync(session, edit, 2, "Launch");
+        await AddBundleAsync(session, edit, 3, "Launch");
         await SaveDetailsAndLogoAsync(session, edit);
         var sponsorId = edit.Parameter.Id;
 
@@ -139,7 +139,15 @@ public class SponsorsTests : IDisposable
         await AppSession.Until(() => (string)session.ServerHolds("users")[customer]["RegisteredSponsorId"] == sponsorId);
         Assert.Equal(customer, (string)session.ServerHolds("app-licenses").Properties().Single(l => l.Name != reserved).Value["UserId"]);
 
-        // Both licences of the bundle are taken: no code is registered any more.
+        // A scanned code that is no customer's id takes the last licence and fails with a message.
+        await AppSession.Do(() => navigation.Navigate<EnterRegistrationCodePageViewModel>());
+        enter = (EnterRegistrationCodePageViewModel)(await session.WaitForPage<EnterRegistrationCodePage>()).BindingContext;
+        await AppSession.Do(() => enter.ScanRegistrationCode.Execute(null));
+        scan = await session.WaitForPage<CustomScanPage>();
+        await AppSession.Do(() => Find<ZXingScannerView>(scan).RaiseScanResult(new Result("https://example.org/card", null, null, BarcodeFormat.QR_CODE)));
+        await AppSession.Until(() => session.Alerts.Any(a => a.StartsWith(" Registration Error: An error has occurred")), 60);
+
+        // Every licence of the bundle is taken: no code is registered any more.
         await AppSession.Do(() => navigation.Navigate<EnterRegistrationCodePageViewModel>());
         enter = (EnterRegistrationCodePageViewModel)(await session.WaitForPage<EnterRegistrationCodePage>()).BindingContext;
         await AppSession.Do(() =>
@@ -148,7 +156,7 @@ public class SponsorsTests : IDisposable
             enter.ProcessRegistrationCommand.Execute(null);
         });
         await AppSession.Until(() => session.Alerts.Any(a => a.StartsWith("Application License Failure")), 60);
-        Assert.Equal(2, session.ServerHolds("app-licenses").Count);
+        Assert.Equal(3, session.ServerHolds("app-licenses").Count);
 
         await AppSession.Do(() => navigation.Navigate<AppStorePageViewModel>());
         var appStore = (AppStorePageViewModel)(await session.WaitForPage<AppStorePage>()).BindingContext;

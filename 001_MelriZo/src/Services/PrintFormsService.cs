@@ -495,6 +495,9 @@ namespace MelriZo.Services
             SKImage scaledImage = SKImage.FromBitmap(scaledBitmap);
             SKData scaledImageData = scaledImage.Encode(SKEncodedImageFormat.Jpeg, 80);
             Stream result = scaledImageData.AsStream();
+            scaledImage.Dispose();
+            scaledBitmap.Dispose();
+            bitmap.Dispose();
             return result;
         }
 

@@ -133,8 +133,8 @@ namespace MelriZo.Services
                 await BeginRegistration();
                 if (LicenseCreated)
                 {
-                    // ContinueWith's inner async lambda is not awaited. Its dialog and message
-                    // happen after this method returns, and exceptions in them escape the catch.
+                    // The inner async lambda is unwrapped and awaited, so its dialog and message
+                    // finish before this method returns, and a failed call reaches the catch.
                     await userDataService.RegisterSponsor(userId, userDataService.CurrentUser.RegisteredSponsor.Id,
                         RegistrationSessionId).ContinueWith(async result =>
                         {
@@ -147,7 +147,7 @@ namespace MelriZo.Services
                                 var error = result.Result?.ErrorMessage ?? "Unknown registration error occurred.";
                                 await dialogService.ShowMessage(error, "Registration Error");
                             }
-                        });
+                        }).Unwrap();
                 }
             }
             catch (Exception ex)

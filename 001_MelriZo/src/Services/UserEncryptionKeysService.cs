@@ -52,8 +52,8 @@ namespace MelriZo.Services
             var dataRecoveryKey = CryptographyHelper.EncryptWithKeyPasscode(recoveryQuestionAnswer, this.symmetricIV, Convert.FromBase64String(this.symmetricDataKey), SaltSize);
 
 
-            // Settings are written before the upload, so the device holds the keys even if the
-            // backend call returns false.
+            // Settings are written before the upload; a refused upload fails the set-up, so it is
+            // done again until the backend holds the keys too.
             await appSettings.StoreEncryptionSettings(symmetricDataKey, symmetricIV, rsaPrivateKey, rsaPublicKey, encryptedDataKey);
 
             UserEncryptionDataSave data = new UserEncryptionDataSave
@@ -67,7 +67,10 @@ namespace MelriZo.Services
                 SecurityPassCodeVerification = encryptedDataKey
             };
 
-            await this.userEncryptionKeysDataService.StoreEncryptionKeys(data);
+            if (!await this.userEncryptionKeysDataService.StoreEncryptionKeys(data))
+            {
+                throw new ApplicationException(BelbeLor.Core.Resources.CoreResources.HttpApiError);
+            }
         }
 
         /// <summary>

@@ -85,9 +85,9 @@ namespace MelriZo.Services
                 return;
             }
 
-            // Downloaded values are stored first, with the wrapped key still in the key slot,
-            // before the passcode is known.
-            await appSettings.StoreEncryptionSettings(keys.SymmetricDataKey, keys.SymmetricDataIV, keys.RsaPrivateKey, keys.RsaPublicKey, keys.SymmetricDataKey);
+            // Downloaded values are stored first, with the wrapped key only as the passcode check
+            // value and the key slot empty until the passcode is known.
+            await appSettings.StoreEncryptionSettings(string.Empty, keys.SymmetricDataIV, keys.RsaPrivateKey, keys.RsaPublicKey, keys.SymmetricDataKey);
 
             this.securityPasscodeService.PromptForSecurityPasscodeForDecrypt(async (success, passcode) =>
             {

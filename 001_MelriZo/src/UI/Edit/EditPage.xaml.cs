@@ -32,6 +32,10 @@ namespace MelriZo.UI.Edit
 
                     if (elem is Views.EditFieldEditorView view)
                     {
+                        // The flag is cleared before the animation, so a child added meanwhile
+                        // does not pulse too.
+                        pageViewModel.AddingCustomField = false;
+
                         // add an animation for that field view appearing
 
                         await view.ScaleTo(0.9, 200u, Easing.Linear);

@@ -150,7 +150,7 @@ namespace MelriZo.UI.Edit
             }
         }
 
-        public ObservableCollection<IEditFieldViewModel> Fields { get; private set; }
+        public ObservableCollection<IEditFieldViewModel> Fields { get; private set; } = new ObservableCollection<IEditFieldViewModel>();
 
         /// <summary>
         /// Adds a user-created editor and appends its model to the record. The record is written at
@@ -198,9 +198,8 @@ namespace MelriZo.UI.Edit
 
         /// <summary>
         /// Editors are built only for fields whose type can be resolved; unresolved fields stay in
-        /// Parameter.Fields but get no editor. An exception is tracked and swallowed, which can
-        /// leave Fields null. PageAppearing and PageDisappearing would then throw while enumerating
-        /// it.
+        /// Parameter.Fields but get no editor. An exception is tracked and swallowed, which leaves
+        /// Fields empty.
         /// </summary>
         protected override void OnParameterSet()
         {
@@ -298,7 +297,7 @@ namespace MelriZo.UI.Edit
                             if (field is Attachments.AttachmentsFieldViewModel t)
                                 await t.DeleteAllAttachments();
                         }
-                        this.appAnalyticsService.LogEvent("delete_form", "Name", this.category.Title);
+                        this.appAnalyticsService.LogEvent("delete_form", "Name", this.category?.Title);
                         await this.recordsService.DeleteRecord(Parameter);
                         this.isDirty = false;
                         this.navigationService.Back();
@@ -372,7 +371,7 @@ namespace MelriZo.UI.Edit
             {
                 if (this.isDirty)
                 {
-                    this.appAnalyticsService.LogEvent("save_form", "Name", this.category.Title);
+                    this.appAnalyticsService.LogEvent("save_form", "Name", this.category?.Title);
                     await this.recordsService.UpdateRecord(Parameter);
                     this.isDirty = false;
                 }

@@ -74,9 +74,9 @@ namespace MelriZo.UI.UserProfile
 
         protected async Task LoadProfile()
         {
-            // Profile may come back null; the null-conditional reads below then leave the fields
-            // empty, but a later save would dereference it.
-            Profile = await userProfileDataService.GetProfile();
+            // A user without a stored profile starts from an empty one, so the fields stay empty
+            // and a later save fills it in.
+            Profile = await userProfileDataService.GetProfile() ?? new Models.Dtos.UserProfile();
             // Falls back to the account name only when it differs from the email, so an account
             // whose name is just its email does not prefill the name field with the address.
             if (string.IsNullOrEmpty(Profile?.Name) && userDataService.CurrentUser.Name != userDataService.CurrentUser.Email)

@@ -203,10 +203,11 @@ namespace MelriZo.UI.Edit.Attachments
 
                             // The decrypted content is copied into memory so the PDF viewer gets a
                             // seekable stream that outlives the crypto stream, which is disposed
-                            // right after the copy.
+                            // right after the copy; the copy is rewound for the viewer to read.
                             var memoryStream = new MemoryStream();
                             await cryptoStream.CopyToAsync(memoryStream);
                             cryptoStream.Dispose();
+                            memoryStream.Position = 0;
 
                             // The stream is assigned on the main thread because the bound PDF
                             // viewer reacts to the property change there.

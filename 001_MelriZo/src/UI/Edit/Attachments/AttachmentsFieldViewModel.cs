@@ -398,6 +398,8 @@ namespace MelriZo.UI.Edit.Attachments
 
         private bool timerStarted;
 
+        private int timerRun;
+
         private int currentItemIndex;
 
         /// <summary>
@@ -473,6 +475,9 @@ namespace MelriZo.UI.Edit.Attachments
         
         public void CleanUp()
         {
+            // The rotation stops with the page; the next Load starts it again.
+            timerStarted = false;
+            timerRun++;
             foreach (var item in Attachments)
             {
                 item.CleanUp();
@@ -492,11 +497,10 @@ namespace MelriZo.UI.Edit.Attachments
 
                 foreach (var attachmentsItem in attachmentItems)
                 {
-                    // Stored entries with the same UserFilename are collapsed so that the first
-                    // occurrence wins. Photos and videos use the generated filename as
-                    // UserFilename, so they never collide. Picked files with the same original
-                    // name do collide, and only the first one is kept.
-                    if (!uniqueList.Contains(attachmentsItem.UserFilename))
+                    // Stored entries with the same Filename are collapsed so that the first
+                    // occurrence wins. Every attachment gets a generated filename, so picked
+                    // files with the same original name are all kept.
+                    if (!uniqueList.Contains(attachmentsItem.Filename))
                     {
                         var attachmentItemViewModel = new AttachmentItemViewModel(
                             attachmentsItem,
@@ -511,7 +515,7 @@ namespace MelriZo.UI.Edit.Attachments
 
                         await attachmentItemViewModel.Load();
 
-                        uniqueList.Add(attachmentsItem.UserFilename);
+                        uniqueList.Add(attachmentsItem.Filename);
                     }
                 }
             }
@@ -528,15 +532,21 @@ namespace MelriZo.UI.Edit.Attachments
 
         private void StartRotateTimer()
         {
-            // Load can run many times, but only one 10-second timer is ever started. The callback
-            // returns true, so it repeats for as long as the platform keeps running it.
+            // Load can run many times, but only one 10-second timer runs at a time. The callback
+            // repeats until CleanUp ends its run.
             if (!timerStarted)
             {
                 timerStarted = true;
+                var run = timerRun;
                 
                 Device.StartTimer(TimeSpan.FromSeconds(10),
                     () =>
                     {
+                        if (run != timerRun)
+                        {
+                            return false;
+                        }
+
                         NextAttachment();
                         return true;
                     });

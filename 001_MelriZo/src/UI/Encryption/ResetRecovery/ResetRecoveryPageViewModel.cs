@@ -44,19 +44,21 @@ namespace MelriZo.UI.Encryption.ResetRecovery
                     RecoveryQuestion.Validate();
                     RecoveryQuestionAnswer.Validate();
                 if (RecoveryQuestion.IsValid && RecoveryQuestionAnswer.IsValid)
-                {
-                    // Encryption is set up again with the passcode from the parameter, which is
-                    // already in place, so only the recovery question and answer change. Parameter
-                    // must be set before the command runs.
-                    await userEncryptionKeysService.InitializeUserEncryption(
-                       Parameter.SecurityPasscode,
-                       RecoveryQuestion.Value,
-                       RecoveryQuestionAnswer.Value);
-                    appAnalyticsService.LogEvent("reset_security_recovery_question");
-                    // The passcode flow is completed only after setup finishes and the event is
-                    // logged. If setup throws, neither of the later steps runs.
-                    await Parameter.SecurityPasscodeCompleted();
-                }
+                    await ExecuteAsync(async () =>
+                    {
+                        // Encryption is set up again with the passcode from the parameter, which is
+                        // already in place, so only the recovery question and answer change.
+                        // Parameter must be set before the command runs.
+                        await userEncryptionKeysService.InitializeUserEncryption(
+                           Parameter.SecurityPasscode,
+                           RecoveryQuestion.Value,
+                           RecoveryQuestionAnswer.Value);
+                        appAnalyticsService.LogEvent("reset_security_recovery_question");
+                        // The passcode flow is completed only after setup finishes and the event is
+                        // logged. If setup throws, neither of the later steps runs and the error is
+                        // shown.
+                        await Parameter.SecurityPasscodeCompleted();
+                    });
 
                 });
 

@@ -624,7 +624,7 @@ namespace MelriZo.UI.Sponsors.Edit
                 // The logo is saved before the sponsor so that a newly uploaded file name can be
                 // copied onto the sponsor record in the same Update call. Errors inside the logo
                 // save are caught and shown there, so the sponsor fields still save when the logo
-                // fails.
+                // fails, without the logo's name.
                 await SaveSponsorLogoImage();
                 if (!string.IsNullOrEmpty(savedPhotoFileName))
                 {
@@ -723,10 +723,13 @@ namespace MelriZo.UI.Sponsors.Edit
             }
             catch (ApplicationException aex)
             {
+                // A logo that failed to save is not named on the sponsor.
+                savedPhotoFileName = null;
                 await this.dialogService.ShowMessage(aex.Message, CoreUIResources.ApplicationErrorTitle, null);
             }
             catch (Exception ex)
             {
+                savedPhotoFileName = null;
                 Crashes.TrackError(ex);
                 await dialogService.ShowMessage(MelriZo.Resx.AppResources.SaveSponsorLogoError, CoreUIResources.ApplicationErrorTitle, null);
             }

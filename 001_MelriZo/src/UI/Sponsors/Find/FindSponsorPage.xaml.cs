@@ -34,8 +34,8 @@ namespace MelriZo.UI.Sponsors.Find {
         }
 
         private void FindSponsorPage_OnAppearing(object sender, EventArgs e) {
-            // Runs on every Appearing, so each reappearance adds another handler and repeats the
-            // scroll.
+            // Runs on every Appearing; the handler is removed first, so it is added only once.
+            ViewModel.PropertyChanged -= VmOnPropertyChanged;
             ViewModel.PropertyChanged += VmOnPropertyChanged;
             ViewModel.PageAppearing();
         }
