@@ -454,8 +454,8 @@ namespace MelriZo.Services
 
         /// <summary>
         /// Scales the bitmap to fit 1100 px on its longer side and re-encodes it as JPEG quality
-        /// 80. The print size keeps the width at 350, so height = 350 * h/w. For example, 2000x1000
-        /// gives 1100x550 px printed at 350x175.
+        /// 80. The print size keeps the longer side at 350. For example, 2000x1000 gives 1100x550 px
+        /// printed at 350x175.
         /// </summary>
         private Stream ResizeImage(MemoryStream imageStream, out int printHeight, out int printWidth)
         {
@@ -476,9 +476,9 @@ namespace MelriZo.Services
 
                 // make the output match other dimensions, but swapped...
                 width = (int)((double)width * ratio);
-                // For portrait images the print height grows with the aspect ratio. A 1000x3000
-                // image prints at 350x1050.
-                printHeight = (int)((double)printHeight * ((double)bitmap.Height / (double)bitmap.Width));
+                // For portrait images the print width shrinks with the aspect ratio. A 1000x3000
+                // image prints at 116x350.
+                printWidth = (int)((double)printWidth * ratio);
             }
             else
             {

@@ -65,8 +65,9 @@ namespace MelriZo.UI.Signin
                     if (loginRetries >= 2)
                     {
                         // Reset before logging out, so the next press goes back to the ordinary
-                        // retry path.
+                        // retry path and signs in again.
                         loginRetries = 0;
+                        canceledSecurityPasscodePrompt = false;
                         appAnalyticsService.LogEvent("user_login_retry_logout");
                         await authenticationService.Logout();
                         await TryLogin();

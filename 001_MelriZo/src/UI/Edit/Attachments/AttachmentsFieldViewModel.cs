@@ -157,9 +157,9 @@ namespace MelriZo.UI.Edit.Attachments
 
         private AttachmentItemType GetFileType(string filename)
         {
-            // The comparison is case-sensitive and ordinal by culture, so ".JPG" or ".jpeg" fall
-            // through to File.
-            if (filename.EndsWith(".png") || filename.EndsWith(".jpg"))
+            // The comparison ignores case, so ".JPG" and ".jpeg" are images too.
+            filename = filename.ToLowerInvariant();
+            if (filename.EndsWith(".png") || filename.EndsWith(".jpg") || filename.EndsWith(".jpeg"))
             {
                 return AttachmentItemType.Image;
             }
@@ -444,9 +444,8 @@ namespace MelriZo.UI.Edit.Attachments
                     // valid after a delete removes the last items.
                     if (Attachments.Count > 1 && !pauseAttachmentsRotation)
                     {
-                        // After a removal, currentItemIndex can point past the end until the next
-                        // NextAttachment wraps it. The resulting ArgumentOutOfRangeException is
-                        // caught below and sent to Crashes.
+                        // After a removal, currentItemIndex can point past the end, so it wraps here.
+                        currentItemIndex %= Attachments.Count;
                         CurrentItem = Attachments[currentItemIndex];
                     }
 

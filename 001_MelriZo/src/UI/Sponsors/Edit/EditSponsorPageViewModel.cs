@@ -687,6 +687,7 @@ namespace MelriZo.UI.Sponsors.Edit
                     Stream localFileStream = this.fileStorage.GetFileStream(savedPhotoFileNameFullPath, false);
 
                     AttachmentUpload uploadResult = await this.attachmentBlobCloudService.UploadAttachment(savedPhotoFileName, localFileStream, Parameter.Id);
+                    localFileStream.Dispose();
                     if (!string.IsNullOrEmpty(uploadResult.ErrorMessage))
                     {
                         // When the upload reports an error, clearing the name stops the attachment
