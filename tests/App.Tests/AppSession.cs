@@ -229,6 +229,9 @@ public sealed class AppSession : IAsyncDisposable
         await HostPlatform.Stopped;
     }
 
+    /// <summary>Takes the server off the network, as when the device is offline.</summary>
+    public Task StopServerAsync() => server.StopAsync();
+
     /// <summary>What the device holds in one of its stores under the app data folder (securestorage, preferences).</summary>
     public JObject DeviceHolds(string store)
     {

@@ -164,5 +164,12 @@ public class OnboardingTests
         Assert.DoesNotContain(refreshToken, session.ServerHolds("refresh-tokens").Properties().Select(t => t.Name));
         await session.UnlockAsync(AppSession.Passcode);
         await session.WaitForPage<MainPage>();
+
+        // Offline, the sign-out at the server fails, and the device is cleared all the same.
+        await session.StopServerAsync();
+        main = await AppSession.ViewModel<MainPageViewModel>();
+        await AppSession.Do(() => main.LogoutCommand.Execute(null));
+        await session.WaitForPage<SigninPage>();
+        Assert.Null(session.DeviceHolds("securestorage")["refresh_token"]);
     }
 }

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using BelbeLor.Core.Cryptography;
+using BelbeLor.Core.Interfaces;
+using BelbeLor.Core.Services;
 
 namespace Core.Tests;
 
@@ -38,6 +40,12 @@ public class CryptographyTests
         service.EncryptFile(Path.Combine(dir, "plain"), Path.Combine(dir, "plain.aes"));
         service.DecryptFile(Path.Combine(dir, "plain.aes"), Path.Combine(dir, "back"));
         Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "back")));
+        // Saving a stream over a longer file leaves only the new content.
+        foreach (var (storage, file) in new (IFileStorage, string)[] { (new FileStorageService(), "plain"), (new FileCryptoStorageService(service), "back") })
+        {
+            storage.SaveStreamToFile(Path.Combine(dir, file), new MemoryStream("shorter"u8.ToArray()));
+            Assert.Equal("shorter", File.ReadAllText(Path.Combine(dir, file)));
+        }
         Assert.Throws<FileNotFoundException>(() => service.EncryptFile(Path.Combine(dir, "missing"), Path.Combine(dir, "missing.aes")));
     }
 

@@ -1,3 +1,4 @@
+using BelbeLor.Core;
 using BelbeLor.Core.Extensions;
 using BelbeLor.Core.Validations;
 
@@ -26,6 +27,13 @@ public class RulesTests
         Assert.Equal(new[] { "Must match" }, confirm.Errors);
         confirm.Value = "abcdefgh";
         Assert.True(confirm.IsValid);
+        Assert.True(new IsNotNullOrEmptyRule<int?>().Check(3));
+    }
+
+    [Fact]
+    public void DistanceFromAPlaceToItselfIsZero()
+    {
+        Assert.Equal(0, MapHelper.CalculateDistance(46.21, 6.14, 46.21, 6.14, 'K'));
     }
 
     [Theory]

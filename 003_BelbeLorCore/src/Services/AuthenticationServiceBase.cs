@@ -182,7 +182,14 @@ namespace BelbeLor.Core.Services
 
                 if (tokens.HaveValues)
                 {
-                    await Logout(auth0Domain, auth0ClientId, Auth0Scope);
+                    try
+                    {
+                        await Logout(auth0Domain, auth0ClientId, Auth0Scope);
+                    }
+                    catch (Exception ex)
+                    {
+                        Crashes.TrackError(ex);
+                    }
                 }
 
                 // Cleared before the handlers run, so IsAuthenticated is already false inside

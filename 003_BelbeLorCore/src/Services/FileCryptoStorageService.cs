@@ -34,9 +34,9 @@ namespace BelbeLor.Core.Services
             var picturePath = GetPicturesStoragePath();
             var newFilePath = Path.Combine(picturePath, newFilename);
 
-            // A file with the same name is replaced, and its thumbnail goes with it so a stale
-            // thumbnail is not kept.
-            if (File.Exists(newFilePath))
+            // A file with the same name, plain or encrypted, is replaced, and its thumbnail goes
+            // with it so a stale thumbnail is not kept.
+            if (File.Exists(newFilePath) || File.Exists(GetEncryptedFilename(newFilePath)))
             {
                 File.Delete(newFilePath);
                 DeletePictureThumbnail(newFilename);
@@ -336,7 +336,7 @@ namespace BelbeLor.Core.Services
 
         public void SaveStreamToFile(string filePath, Stream fileStream)
         {
-            using (var targetFile = File.OpenWrite(filePath))
+            using (var targetFile = File.Create(filePath))
             {
                 fileStream.CopyTo(targetFile);
             }

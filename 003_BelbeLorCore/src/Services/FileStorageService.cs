@@ -170,7 +170,7 @@ namespace BelbeLor.Core.Services
 
         public void SaveStreamToFile(string filePath, Stream fileStream)
         {
-            using (var targetFile = File.OpenWrite(filePath))
+            using (var targetFile = File.Create(filePath))
             {
                 fileStream.CopyTo(targetFile);
             }

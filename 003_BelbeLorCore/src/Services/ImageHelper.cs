@@ -98,7 +98,10 @@ namespace BelbeLor.Core.Services
                         if (result == SKCodecResult.Success || result ==  SKCodecResult.IncompleteInput)
                             return bitmap;
                         else
-                            return null;                    
+                        {
+                            bitmap.Dispose();
+                            return null;
+                        }
                     }
                 }                
             }            

@@ -19,7 +19,7 @@ namespace BelbeLor.Core.Validations
                 return false;
             }
 
-            if (string.IsNullOrWhiteSpace(value as string))
+            if (value is string text && string.IsNullOrWhiteSpace(text))
             {
                 return false;
             }
