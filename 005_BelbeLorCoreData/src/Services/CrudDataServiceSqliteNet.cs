@@ -11,7 +11,7 @@ namespace BelbeLor.Core.Data.Services
 {
     /// <summary>
     /// Local-first store for models of type T, each kept as one JSON row of entity type TE; the
-    /// cloud service is only read when the local table has no live rows.
+    /// cloud service is only read when the local table has no rows.
     /// </summary>
     public class CrudDataServiceSqliteNet<T, TE> : ICrudDataService<T, TE> 
         where T : ModelBase, new()
@@ -34,9 +34,9 @@ namespace BelbeLor.Core.Data.Services
                 .ToListAsync();
 
             IList<T> items;
-            // The cloud is only asked when no undeleted row exists, so an empty local table also
-            // triggers the download.
-            if (databaseEntity.Count > 0)
+            // The cloud is only asked when the table has no row at all, so rows deleted here but
+            // not yet synced are neither inserted again nor brought back.
+            if (databaseEntity.Count > 0 || await dbContext.Table<TE>().CountAsync() > 0)
             {
                 items = new List<T>();
                 foreach (var entity in databaseEntity)
@@ -113,7 +113,7 @@ namespace BelbeLor.Core.Data.Services
                 UpdateDbItem(item, fromCloud, databaseEntity);
                 // The message is suppressed exactly when the change came from the cloud, so cloud
                 // echoes do not trigger another upload.
-                await UpdateDbItemNoLock(databaseEntity, !fromCloud);
+                await UpdateDbItemNoLock(databaseEntity, fromCloud);
                 result = item;
             }
 
