@@ -186,5 +186,22 @@ public class SettingsTests
         await HostPlatform.InvokeAsync(app.SendResume);
         await AppSession.Until(() => synced > 0 && users.CurrentUser.FirstName == "Bea");
         Assert.Equal(0, counted);
+
+        // A pass, even one cancelled before it starts, has ended with its message when it returns.
+        var pass = AppIocSetup.Container.Resolve<ICloudSyncDataService>();
+        synced = 0;
+        await pass.RunSync(false, false, false, new System.Threading.CancellationToken(true));
+        await pass.RunSync(false, false, false, default);
+        Assert.Equal(2, synced);
+
+        // A push refused within 15 s of a pass is retried later, also after a sleep dropped the retry armed before it.
+        MessagingCenter.Send("", "local-data-saved");
+        await HostPlatform.InvokeAsync(app.SendSleep);
+        await Task.Delay(500);
+        synced = 0;
+        await HostPlatform.InvokeAsync(app.SendResume);
+        await AppSession.Until(() => synced == 1);
+        MessagingCenter.Send("", "local-data-saved");
+        await AppSession.Until(() => synced == 2);
     }
 }

@@ -72,10 +72,9 @@ namespace BelbeLor.Core.Data.Services
             {
                 try
                 {
-                    // StartNew with an async lambda returns a Task<Task>, so this await finishes
-                    // once the lambda reaches its first await, not when the sync ends. The lock
-                    // can be released while work is still running, and completion is signalled
-                    // only by the message in the finally block.
+                    // StartNew with an async lambda returns a Task<Task>; Unwrap makes this await
+                    // last until the sync ends, so the lock is held for the whole pass. The lambda
+                    // is always started, so the message in its finally block is always sent.
                     await Task.Factory.StartNew(async () =>
                     {
                         try
@@ -120,7 +119,7 @@ namespace BelbeLor.Core.Data.Services
                             // so skipping it would block every later sync.
                             MessagingCenter.Send(this as ICloudSyncDataService, "cloud-sync-compeleted");
                         }
-                    }, token).ConfigureAwait(false);
+                    }, CancellationToken.None).Unwrap().ConfigureAwait(false);
                 }
                 catch (OperationCanceledException e)
                 {
@@ -445,6 +444,12 @@ namespace BelbeLor.Core.Data.Services
                 else
                 {
                     item = await cloudDataService.Update(item);
+                }
+
+                // A send that got no answer leaves the row as it was, to be sent on a later pass.
+                if (item == null)
+                {
+                    return;
                 }
 
                 // Update db without triggering automatic changed calculation

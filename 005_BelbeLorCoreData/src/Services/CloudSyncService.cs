@@ -106,9 +106,10 @@ namespace BelbeLor.Core.Data.Services
             Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
             cloudSyncCancellationTokenSource?.Cancel();
 
-            // The registration and start-cloud-sync subscriptions are left in place.
             MessagingCenter.Unsubscribe<string>(this, "local-data-saved");
             MessagingCenter.Unsubscribe<ICloudSyncDataService>(this, "cloud-sync-compeleted");
+            MessagingCenter.Unsubscribe<string>(this, "registration-successful");
+            MessagingCenter.Unsubscribe<string>(this, "start-cloud-sync");
 
             IsSuspended = true;
             // MinValue makes the next Sync pass the 15-second throttle immediately.
@@ -116,6 +117,7 @@ namespace BelbeLor.Core.Data.Services
             pullInProgress = false;
             pushInProgress = false;
             cloudSyncCancellationTokenSource = null;
+            timerPending = false;
 
             if (syncTimer != null)
             {
@@ -146,9 +148,9 @@ namespace BelbeLor.Core.Data.Services
                     var cloudSyncDataService = AppIocSetup.Container.Resolve<ICloudSyncDataService>();
                     cloudSyncCancellationTokenSource = new CancellationTokenSource();
                     var token = cloudSyncCancellationTokenSource.Token;
-                    // The await returns soon after the background work starts, so completion is
-                    // tracked by the message, not by this call.
-                    await cloudSyncDataService.RunSync(pushToCloud, pullFromCloud, delay, token);
+                    // The pass is not awaited, so completion is tracked by the message, not by
+                    // this call.
+                    cloudSyncDataService.RunSync(pushToCloud, pullFromCloud, delay, token);
                     return;
                 }
             }
