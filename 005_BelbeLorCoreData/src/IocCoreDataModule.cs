@@ -62,10 +62,12 @@ namespace BelbeLor.Core.Data {
                 .As<ICachedDataService>()
                 .As<ICloudDataService<Content>>();
 
-            // Also a logout handler, so it is among the handlers resolved as ILogoutHandler.
+            // Also a logout handler, so it is among the handlers resolved as ILogoutHandler. Single
+            // instance so the logout handler cancels the profile refresh the service scheduled.
             builder.RegisterType<UserDataService>()
                 .As<IUserDataService>()
-                .As<ILogoutHandler>();
+                .As<ILogoutHandler>()
+                .SingleInstance();
 
             builder.RegisterType<LocationCloudDataService>()
                 .As<ICachedDataService>()

@@ -7,6 +7,7 @@ using BelbeLor.Core;
 using BelbeLor.Core.Cryptography;
 using BelbeLor.Core.Data.Entities;
 using BelbeLor.Core.Data.Interfaces;
+using BelbeLor.Core.Interfaces;
 using MelriZo.Host;
 using MelriZo.UI.Encryption.Reset;
 using MelriZo.UI.InAppPurchase;
@@ -152,6 +153,8 @@ public class OnboardingTests
         await AppIocSetup.Container.Resolve<IDatabaseUtilitiesService>().DbContext.InsertAsync(new AttachmentEntity { Id = "pending", NeedsUploadingToCloud = true });
         var main = await AppSession.ViewModel<MainPageViewModel>();
         var sync = AppIocSetup.Container.Resolve<ICloudSyncService>();
+        // The user service the pages load the profile with is the one the logout clears.
+        Assert.Same(AppIocSetup.Container.Resolve<IUserDataService>(), AppIocSetup.Container.Resolve<System.Collections.Generic.IEnumerable<ILogoutHandler>>().OfType<IUserDataService>().Single());
 
         await AppSession.Do(() => main.LogoutCommand.Execute(null));
 

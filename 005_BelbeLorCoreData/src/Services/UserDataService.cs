@@ -64,9 +64,10 @@ namespace BelbeLor.Core.Data.Services
                     if (loadProfileTimer == null)
                     {
                         // One-shot refresh 500 ms later (period -1 means it never repeats); the
-                        // lock and null check make sure only one timer is ever created.
+                        // lock and null check make sure only one refresh is pending at a time.
                         loadProfileTimer = new Timer(async stateInfo =>
                         {
+                            loadProfileTimer = null;
                             try
                             {
                                 await LoadFromCloud();
