@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Autofac;
+using BelbeLor.Core;
+using BelbeLor.Core.Data.Interfaces;
+using BelbeLor.Core.Data.Models;
 using MelriZo.Host;
 using MelriZo.Models.Enums;
 using MelriZo.UI.ActionBar;
@@ -72,6 +76,13 @@ public class RecordsTests
         await AppSession.Until(() => list.Records?.Count == 1);
         Assert.Equal("Rex", list.Records[0].Title);
         Assert.Null(list.ErrorMessage);
+
+        // The records cache answers unfiltered lists only, and a record it does not hold is fetched.
+        var records = AppIocSetup.Container.Resolve<ICloudDataService<Information>>();
+        Assert.Empty(await records.GetList(new Dictionary<string, string> { ["searchText"] = "none" }));
+        var id = (string)Records(session).Single()["Id"];
+        await ((ICachedDataService)records).ClearCache();
+        Assert.Equal(id, (await records.Get(id)).Id);
 
         // Deleting a custom field that holds a value asks first.
         edit = await Open(session, list.Records[0].OpenCommand);

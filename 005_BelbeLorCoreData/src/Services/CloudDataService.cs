@@ -34,14 +34,15 @@ namespace BelbeLor.Core.Data.Services {
             // time.
             using (await mutex.LockAsync()) {
                 // If caching is off, cacheLoaded stays false and every call goes to the service.
-                if (!cacheLoaded) {
+                // A filtered list is always asked of the service and never cached.
+                if (!cacheLoaded || filters != null) {
                     items = null;
                     var responseJson = await RestApiService.Get(filters);
                     if (responseJson != null) {
                         items = JsonConvert.DeserializeObject<IList<T>>(responseJson);
                     }
 
-                    if (cacheEnabled && items != null) {
+                    if (cacheEnabled && items != null && filters == null) {
                         cachedItems = new Dictionary<string, T>();
                         foreach (var item in items) {
                             // Add throws on a duplicate Id in the response.
@@ -62,16 +63,18 @@ namespace BelbeLor.Core.Data.Services {
 
         public async Task<T> Get(string id)
         {
-            // When caching is on, the dictionary indexer throws KeyNotFoundException for an id
-            // that is not cached, including before the list is loaded.
+            // When caching is on, a cached item is returned; an id that is not cached, including
+            // before the list is loaded, is fetched from the service.
             if (cacheEnabled) {
                 using (await mutex.LockAsync()) {
-                    return cachedItems[id];
+                    if (cachedItems.TryGetValue(id, out var cachedItem)) {
+                        return cachedItem;
+                    }
                 }
             }
             
             var responseJson = await RestApiService.Get(id, null);
-            return JsonConvert.DeserializeObject<T>(responseJson);
+            return responseJson == null ? null : JsonConvert.DeserializeObject<T>(responseJson);
         }        
         
        /// <summary>
