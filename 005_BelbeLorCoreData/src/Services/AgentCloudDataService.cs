@@ -63,14 +63,14 @@ namespace BelbeLor.Core.Data.Services
         }
 
         /// <summary>
-        /// Unlike the other calls, the response is deserialized without a null check. True only
-        /// when the returned Id contains the requested licence id.
+        /// True only when the returned Id contains the requested licence id; no response gives
+        /// false.
         /// </summary>
         public async Task<bool> AddAppLicense(string agentId, string appLicenseId)
         {
             // The empty body is posted because the licence id travels in the route.
             var responseJson = await RestApiService.Post("", agentId + "/applicense/" + appLicenseId);
-            var model = JsonConvert.DeserializeObject<AssignedAgentAppLicense>(responseJson);
+            var model = responseJson == null ? null : JsonConvert.DeserializeObject<AssignedAgentAppLicense>(responseJson);
             return model?.Id?.Contains(appLicenseId) == true; 
         }
 

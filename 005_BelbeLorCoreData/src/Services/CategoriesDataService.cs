@@ -31,7 +31,7 @@ namespace BelbeLor.Core.Data.Services
             // cache categories
             if (cachedCategories == null) {
                 var categoriesJson = await restApiService.Get("categories-contents", null);
-                cachedCategories = JsonConvert.DeserializeObject<IList<Category>>(categoriesJson);
+                cachedCategories = categoriesJson == null ? null : JsonConvert.DeserializeObject<IList<Category>>(categoriesJson);
             }
 
             return cachedCategories;
@@ -40,8 +40,9 @@ namespace BelbeLor.Core.Data.Services
         public async Task<Category> Get(int id)
         {
             var items = await GetContentsCategories();
-            // SingleOrDefault throws if two categories share an id and returns null if none match.
-            var category = items.SingleOrDefault(c => c.Id == id);
+            // SingleOrDefault throws if two categories share an id and returns null if none match,
+            // as does a list that could not be loaded.
+            var category = items?.SingleOrDefault(c => c.Id == id);
             return category;
         }
 

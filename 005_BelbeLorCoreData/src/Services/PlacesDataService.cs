@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using BelbeLor.Core.Data.Interfaces;
@@ -25,8 +26,8 @@ namespace BelbeLor.Core.Data.Services
             var searchParams = new Dictionary<string, string>
             {
                 {"name", name },
-                {"latitude", latitude.ToString()},
-                {"longitude", longitude.ToString()}
+                {"latitude", latitude.ToString(CultureInfo.InvariantCulture)},
+                {"longitude", longitude.ToString(CultureInfo.InvariantCulture)}
             };
 
             return await FindAgents(searchParams);
@@ -64,8 +65,8 @@ namespace BelbeLor.Core.Data.Services
             var searchParams = new Dictionary<string, string>
             {
                 {"name", name },
-                {"latitude", latitude.ToString()},
-                {"longitude", longitude.ToString()}
+                {"latitude", latitude.ToString(CultureInfo.InvariantCulture)},
+                {"longitude", longitude.ToString(CultureInfo.InvariantCulture)}
             };
 
             return await FindSponsors(searchParams);

@@ -64,7 +64,7 @@ namespace BelbeLor.Core.Data.Services
         {
             // The request has an empty body; the licence id is carried in the path.
             var json = await RestApiService.Post("", $"{sponsorId}/applicense/{appLicenseId}");
-            var item = JsonConvert.DeserializeObject<AssignedSponsorAppLicense>(json);
+            var item = json == null ? null : JsonConvert.DeserializeObject<AssignedSponsorAppLicense>(json);
 
             // The assignment counts as done only when the returned Id contains the requested
             // licence id; any missing value gives false.
