@@ -1,5 +1,8 @@
 using System;
+using System.IO;
 using System.Threading.Tasks;
+using BelbeLor.Core.Data.Models;
+using BelbeLor.Core.Data.Services;
 using BelbeLor.Core.UI;
 using BelbeLor.Core.UI.ViewModels;
 
@@ -10,6 +13,15 @@ public class ViewModelTests
     private class PageViewModel : BaseViewModel
     {
         public Task Run(Func<Task> work) => ExecuteAsync(work, "Working...");
+    }
+
+    private class EditPageViewModel : BaseEditPageWithAttachmentViewModel<string>
+    {
+        public bool BusyWhileLoading;
+        public EditPageViewModel(AttachmentDataService attachments) : base(null, attachments, null, null) { }
+        protected override Task LoadPage(string options) { BusyWhileLoading = IsBusy; return Task.CompletedTask; }
+        protected override Task<bool> SaveData() => Task.FromResult(true);
+        public Task Save(Attachment attachment) => SaveAttachmentToDatabase(attachment.Id, attachment);
     }
 
     [Fact]
@@ -55,5 +67,30 @@ public class ViewModelTests
         Assert.Equal(2, calls);
         Assert.False(vm.IsError);
         Assert.False(vm.IsBusy);
+    }
+
+    [Fact]
+    public async Task AnOverriddenBusyControlShowsNoLoadingIndicatorOnATypedDataPage()
+    {
+        var vm = new EditPageViewModel(null) { IsBusyControlOverride = true };
+
+        await vm.PageAppearing();
+
+        Assert.False(vm.BusyWhileLoading);
+    }
+
+    [Fact]
+    public async Task SavingAnAttachmentAgainStoresTheNewFile()
+    {
+        Environment.SetEnvironmentVariable("MELRIZO_DATA", Directory.CreateTempSubdirectory().FullName);
+        var database = new DatabaseUtilitiesService();
+        await database.InitializeDatabase();
+        var attachments = new AttachmentDataService(null, database);
+        var vm = new EditPageViewModel(attachments);
+
+        await vm.Save(new Attachment { Id = "attachment-item-1", Filename = "attachment-item-1.jpg.aes" });
+        await vm.Save(new Attachment { Id = "attachment-item-1", Filename = "attachment-item-1.png.aes" });
+
+        Assert.Equal("attachment-item-1.png.aes", (await attachments.Get("attachment-item-1")).Filename);
     }
 }

@@ -121,7 +121,7 @@ namespace BelbeLor.Core.UI.Services
 
             string action = CoreUIResources.SelectExistingVideo;
 
-            if (CrossMedia.Current.IsCameraAvailable && CrossMedia.Current.IsTakePhotoSupported)
+            if (CrossMedia.Current.IsCameraAvailable && CrossMedia.Current.IsTakeVideoSupported)
             {
                 action = await Application.Current.MainPage
                     .DisplayActionSheet(actionTitle, CoreResources.Cancel, null,

@@ -27,7 +27,7 @@ namespace BelbeLor.Core.UI.ViewModels
             // finally clears busy state and replaces RetryExecuteCommand with one that retries
             // only this load.
             await ExecuteAsync(async () => await LoadPage(LoadDataOptions),
-                    "Loading data...");
+                    IsBusyControlOverride ? null : "Loading data...");
         }
 
         protected abstract Task LoadPage(T options);

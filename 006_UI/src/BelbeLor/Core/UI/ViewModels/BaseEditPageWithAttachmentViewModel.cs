@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using Microsoft.AppCenter.Crashes;
-using Newtonsoft.Json;
 using Plugin.Media.Abstractions;
 using BelbeLor.Core.Data.Entities;
 using BelbeLor.Core.Data.Interfaces;
@@ -73,9 +72,8 @@ namespace BelbeLor.Core.UI.ViewModels
         }
 
         /// <summary>
-        /// Creates the row when none exists for attachmentId; otherwise the stored JSON is
-        /// deserialized and that stored copy is written back, so the attachment argument is not
-        /// used on that path.
+        /// Creates the row when none exists for attachmentId; otherwise the row is updated with the
+        /// attachment given.
         /// </summary>
         protected async Task SaveAttachmentToDatabase(string attachmentId, Attachment attachment)
         {
@@ -91,9 +89,7 @@ namespace BelbeLor.Core.UI.ViewModels
                 }
                 else
                 {
-                    var existingAttachment = JsonConvert.DeserializeObject<Attachment>(attachmentDbItem.Json);
-
-                    await ((ICrudDataService<Attachment>)this.attachmentDataService).Update(existingAttachment, false);
+                    await ((ICrudDataService<Attachment>)this.attachmentDataService).Update(attachment, false);
                 }
             }
             catch (ApplicationException ex)
