@@ -223,6 +223,12 @@ public sealed class AppSession : IAsyncDisposable
             await cache.ClearCache();
         }
 
+        // A closed app syncs no more: its sync timer and subscriptions would outlive it in this process.
+        if (AppIocSetup.Container != null)
+        {
+            await AppIocSetup.Container.Resolve<ICloudSyncService>().Suspend();
+        }
+
         // The popup stack outlives the app in this process; a closed app shows none.
         await HostPlatform.InvokeAsync(() => PopupNavigation.Instance.PopAllAsync(false));
         HostPlatform.Quit();
