@@ -543,7 +543,7 @@ namespace MelriZo.Server
         }
 
         /// <summary>
-        /// The app sends numbers in its own culture, so a decimal comma is read as a point.
+        /// Numbers are read with a decimal point; a decimal comma is read as a point too.
         /// </summary>
         private static bool Number(string text, out double value) =>
             double.TryParse(text?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
