@@ -46,13 +46,6 @@ namespace BelbeLor.Core.Cryptography
                 {
                     cs.Write(buff, 0, readBufferSize);
                 }
-
-                fsInputFile.Close();
-            }
-            catch (Exception ex)
-            {
-                var exMessage = ex.Message;
-                throw;
             }
             finally
             {
