@@ -131,25 +131,26 @@ public class SponsorsTests : IDisposable
         Assert.Contains(qr.MyUrl, File.ReadAllText(Outbox(session, "share").Single()));
 
         var navigation = AppIocSetup.Container.Resolve<INavigationService>();
-        await AppSession.Do(() => navigation.Navigate<EnterRegistrationCodePageViewModel>());
-        var enter = (EnterRegistrationCodePageViewModel)(await session.WaitForPage<EnterRegistrationCodePage>()).BindingContext;
-        await AppSession.Do(() => enter.ScanRegistrationCode.Execute(null));
-        var scan = await session.WaitForPage<CustomScanPage>();
-        await AppSession.Do(() => Find<ZXingScannerView>(scan).RaiseScanResult(new Result(customer, null, null, BarcodeFormat.QR_CODE)));
+        async Task ScanAsync(string code)
+        {
+            await AppSession.Do(() => navigation.Navigate<EnterRegistrationCodePageViewModel>());
+            var scanning = (EnterRegistrationCodePageViewModel)(await session.WaitForPage<EnterRegistrationCodePage>()).BindingContext;
+            await AppSession.Do(() => scanning.ScanRegistrationCode.Execute(null));
+            var scan = await session.WaitForPage<CustomScanPage>();
+            await AppSession.Do(() => Find<ZXingScannerView>(scan).RaiseScanResult(new Result(code, null, null, BarcodeFormat.QR_CODE)));
+        }
+
+        await ScanAsync(customer);
         await AppSession.Until(() => (string)session.ServerHolds("users")[customer]["RegisteredSponsorId"] == sponsorId);
         Assert.Equal(customer, (string)session.ServerHolds("app-licenses").Properties().Single(l => l.Name != reserved).Value["UserId"]);
 
         // A scanned code that is no customer's id takes the last licence and fails with a message.
-        await AppSession.Do(() => navigation.Navigate<EnterRegistrationCodePageViewModel>());
-        enter = (EnterRegistrationCodePageViewModel)(await session.WaitForPage<EnterRegistrationCodePage>()).BindingContext;
-        await AppSession.Do(() => enter.ScanRegistrationCode.Execute(null));
-        scan = await session.WaitForPage<CustomScanPage>();
-        await AppSession.Do(() => Find<ZXingScannerView>(scan).RaiseScanResult(new Result("https://example.org/card", null, null, BarcodeFormat.QR_CODE)));
+        await ScanAsync("https://example.org/card");
         await AppSession.Until(() => session.Alerts.Any(a => a.StartsWith(" Registration Error: An error has occurred")), 60);
 
         // Every licence of the bundle is taken: no code is registered any more.
         await AppSession.Do(() => navigation.Navigate<EnterRegistrationCodePageViewModel>());
-        enter = (EnterRegistrationCodePageViewModel)(await session.WaitForPage<EnterRegistrationCodePage>()).BindingContext;
+        var enter = (EnterRegistrationCodePageViewModel)(await session.WaitForPage<EnterRegistrationCodePage>()).BindingContext;
         await AppSession.Do(() =>
         {
             enter.RegistrationCode.Value = customer;
