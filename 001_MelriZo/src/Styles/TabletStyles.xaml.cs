@@ -1,11 +1,11 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
 namespace MelriZo.Styles {
     
     
-    /// <summary>
-    /// TabletStyles
-    /// </summary>
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class TabletStyles : global::Xamarin.Forms.ResourceDictionary {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TabletStyles : ResourceDictionary {
         
         /// <summary>
         /// One shared dictionary built at type load, so every merge reuses these resources without

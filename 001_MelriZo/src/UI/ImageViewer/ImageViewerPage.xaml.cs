@@ -3,8 +3,8 @@ namespace MelriZo.UI.ImageViewer {
     using Xamarin.Forms.Xaml;
     
     
-    [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class ImageViewerPage : Xamarin.Forms.ContentPage {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ImageViewerPage : ContentPage {
         
         public ImageViewerPage() {
             this.InitializeComponent();
