@@ -472,21 +472,21 @@ namespace MelriZo.Services
             if (bitmap.Height > bitmap.Width)
             {
                 // it's portrait... swap it...
-                double ratio = (double)bitmap.Width / (double)bitmap.Height;
+                double ratio = (double)bitmap.Width / bitmap.Height;
 
                 // make the output match other dimensions, but swapped...
-                width = (int)((double)width * ratio);
+                width = (int)(width * ratio);
                 // For portrait images the print width shrinks with the aspect ratio. A 1000x3000
                 // image prints at 116x350.
-                printWidth = (int)((double)printWidth * ratio);
+                printWidth = (int)(printWidth * ratio);
             }
             else
             {
                 // it's landscape
-                double ratio = (double)bitmap.Height / (double)bitmap.Width;
+                double ratio = (double)bitmap.Height / bitmap.Width;
 
-                height = (int)((double)height * ratio);
-                printHeight = (int)((double)printHeight * ratio);
+                height = (int)(height * ratio);
+                printHeight = (int)(printHeight * ratio);
             }
 
             // do the resizing bit

@@ -82,7 +82,7 @@ namespace MelriZo.UI.ActionBar
             
             // PrintCommand only calls this at execution time, so assigning it after the command is
             // built is fine. Callers may replace it.
-            PrintAction=new Action(() => {                
+            PrintAction=() => {                
 
                 var vm = new PrintOptionsPageViewModel(printFormsService, navigationService, popupNavigation);
                 // The popup push is sent to the main thread, so PrintAction can be invoked from
@@ -93,7 +93,7 @@ namespace MelriZo.UI.ActionBar
                         BindingContext=vm
                     });
                 });
-            });
+            };
         }
 
         public ICommand AudioHelpCommand { get; }

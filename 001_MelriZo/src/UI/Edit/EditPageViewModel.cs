@@ -163,7 +163,7 @@ namespace MelriZo.UI.Edit
             var model = new RecordField { IsDefault = false, Role = FieldRole.Regular, Type = type, FieldNameId = FieldNameId.UserCreated, CustomFieldTitle = title };
             var vm = new EditFieldViewModel(model, this);
             vm.PropertyChanged += OnFieldPropertyChanged;
-            (Fields as Collection<IEditFieldViewModel>).Add(vm);
+            Fields.Add(vm);
             Parameter.Fields.Add(model);
             this.recordsService.UpdateRecord(Parameter);
         }
@@ -190,7 +190,7 @@ namespace MelriZo.UI.Edit
 
             async Task DeleteAndUpdateList()
             {
-                (Fields as Collection<IEditFieldViewModel>).Remove(editField);
+                Fields.Remove(editField);
                 Parameter.Fields.Remove(recordField);
                 await this.recordsService.UpdateRecord(Parameter);
             }

@@ -60,9 +60,7 @@ namespace MelriZo.UI.Signin
                     }
                 }
 
-                var viewModel = scope.Resolve<SigninPageViewModel>();
-
-                return viewModel;
+                return scope.Resolve<SigninPageViewModel>();
             }
             catch (Exception ex)
             {

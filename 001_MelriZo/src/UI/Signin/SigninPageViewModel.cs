@@ -131,7 +131,7 @@ namespace MelriZo.UI.Signin
                 appAnalyticsService.LogEvent("user_login");
 
                 // set new onesignal userid and email
-                OneSignal.Current.SetEmail(((UserBasic)userDataService.CurrentUser).Email);
+                OneSignal.Current.SetEmail(userDataService.CurrentUser.Email);
                 OneSignal.Current.SetExternalUserId(userDataService.CurrentUser.Id);
             }
 

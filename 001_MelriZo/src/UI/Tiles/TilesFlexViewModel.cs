@@ -37,12 +37,10 @@ namespace MelriZo.UI.Tiles
         {
             // A deprecated category is kept only while it still holds records (Count above zero);
             // non-deprecated ones are always shown.
-            var tiles = categoriesService.GetCategories(category)
+            Tiles = categoriesService.GetCategories(category)
                 .Where(c => !c.IsDeprecated || c.IsDeprecated && c.Count > 0)
                 .Select(c => new TileViewModel(navigationService, c, recordsService, dialogService, appAnalyticsService) {IsAppEnabled = IsAppEnabled})
                 .ToArray();
-
-            Tiles = tiles;
             // Tiles is a plain auto-property, so the view only sees the new set through this
             // notification.
             OnPropertyChanged(nameof(Tiles));

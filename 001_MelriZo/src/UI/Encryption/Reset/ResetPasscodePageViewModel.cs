@@ -260,7 +260,7 @@ namespace MelriZo.UI.Encryption.Reset
             var encryptedDataKeyForUserArray = Convert.FromBase64String(encryptedDataKeyForUser);
             // The signature covers the Base64-decoded ciphertext bytes, so the verifier must
             // decode the same string before checking.
-            var dataSignature = Convert.ToBase64String(rsaProvider.SignData(encryptedDataKeyForUserArray, SHA512.Create()).ToArray());
+            var dataSignature = Convert.ToBase64String(rsaProvider.SignData(encryptedDataKeyForUserArray, SHA512.Create()));
 
             // send the encrypted data key and its signature up
             var resetKey = new UserEncryptionReset

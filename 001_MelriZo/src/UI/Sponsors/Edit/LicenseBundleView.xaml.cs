@@ -27,12 +27,10 @@ namespace MelriZo.UI.Sponsors.Edit
             {
                 if (vm.LicenseBundles?.Count > 1)
                 {
-                    object item = e.ItemData;
-                    SponsorLicenseBundleViewModel licenseBundleToEdit = item as SponsorLicenseBundleViewModel;
+                    SponsorLicenseBundleViewModel licenseBundleToEdit = e.ItemData as SponsorLicenseBundleViewModel;
                     if (licenseBundleToEdit != null)
                     {
-                        string[] selectableButtons = new string[] { AppResources.EditLicenseBundle };
-                        string optionSelected = await Application.Current.MainPage.DisplayActionSheet(AppResources.LicenseBundleTitle, CoreResources.Cancel, null, selectableButtons);
+                        string optionSelected = await Application.Current.MainPage.DisplayActionSheet(AppResources.LicenseBundleTitle, CoreResources.Cancel, null, AppResources.EditLicenseBundle);
                         // Cancel or dismissing the sheet returns a different string, so nothing is
                         // edited.
                         if (optionSelected == AppResources.EditLicenseBundle)

@@ -268,7 +268,7 @@ namespace MelriZo.UI.Sponsors.Find
                                 CompanyPhotoReference = selectedSponsor.PhotoReference
                             };
                             //Create in Cloud
-                            newSponsor = (Sponsor) await sponsorCloudDataService.Create(newSponsor);
+                            newSponsor = await sponsorCloudDataService.Create(newSponsor);
                             // The page is left only when the cloud service returns the created
                             // sponsor. A null result keeps the user on this screen with no
                             // message.

@@ -34,67 +34,66 @@ namespace MelriZo.UI.Sponsors.View
       ICryptoFileStorage fileStorage)
     {
       this.fileStorage = fileStorage;
-      this.BackCommand = (ICommand) navigationService.BackCommand;
-      // An async lambda cast to Action is fire-and-forget, so any exception not caught inside it
-      // would escape the command; both catch blocks must stay.
-      this.EmailAgentCommand = (ICommand) new Command((Action) (async () =>
+      this.BackCommand = navigationService.BackCommand;
+      // An async lambda passed as an Action is fire-and-forget, so any exception not caught inside
+      // it would escape the command; both catch blocks must stay.
+      this.EmailAgentCommand = new Command(async () =>
       {
         try
         {
-          UserBasic currentUser = (UserBasic) ((IUserDataService) userDataService).CurrentUser;
+          UserBasic currentUser = userDataService.CurrentUser;
           EmailMessage message = new EmailMessage();
           // With no current user the null-conditional leaves the subject as just the prefix
           // instead of throwing.
           message.Subject = "EZ Estate - " + currentUser?.Name;
           message.Body = "";
-          EmailMessage emailMessage = message;
-          emailMessage.To = new List<string>()
+          message.To = new List<string>()
           {
             this.EmailAddress
           };
-          await Email.ComposeAsync(emailMessage);
+          await Email.ComposeAsync(message);
         }
-        catch (FeatureNotSupportedException ex)
+        catch (FeatureNotSupportedException)
         {
         }
         catch (Exception ex)
         {
           Crashes.TrackError(ex);
         }
-      }));
-      this.CallAgentCommand = (ICommand) new Command((Action) (() =>
+      });
+      this.CallAgentCommand = new Command(() =>
       {
         try
         {
           PhoneDialer.Open(this.Phone);
         }
-        catch (FeatureNotSupportedException ex)
+        catch (FeatureNotSupportedException)
         {
         }
         catch (Exception ex)
         {
           Crashes.TrackError(ex);
         }
-      }));
-      this.MapAgentCommand = (ICommand) new Command((Action) (async () =>
+      });
+      this.MapAgentCommand = new Command(async () =>
       {
         try
         {
-          IEnumerable<Location> locationsAsync = await Geocoding.GetLocationsAsync(this.Address);
+          IEnumerable<Location> locations = await Geocoding.GetLocationsAsync(this.Address);
           // Only the first geocoding match is used; a null or empty result leaves the command
           // doing nothing rather than opening a map at no location.
-          Location location = (locationsAsync != null ? locationsAsync.FirstOrDefault<Location>() : (Location) null);
+          Location location = (locations != null ? locations.FirstOrDefault() : null);
           if (location != null)
             await Map.OpenAsync(location);
         }
-        catch (FeatureNotSupportedException ex)
+        catch (FeatureNotSupportedException)
         {
         }
         catch (Exception ex)
         {
           Crashes.TrackError(ex);
         }
-      }));
+      });
     }
 
     public ICommand BackCommand { get; }
@@ -112,7 +111,7 @@ namespace MelriZo.UI.Sponsors.View
       {
         // Skipping equal values avoids raising PropertyChanged when OnParameterSet reassigns the
         // same data.
-        if (object.Equals((object) value, (object) this.sponsorLogoImage))
+        if (object.Equals(value, this.sponsorLogoImage))
           return;
         this.sponsorLogoImage = value;
         this.OnPropertyChanged(nameof (SponsorLogoImage));
@@ -177,7 +176,7 @@ namespace MelriZo.UI.Sponsors.View
       this.Address = this.Parameter.Address;
       this.Phone = this.Parameter.PhoneNumber;
       this.EmailAddress = this.Parameter.Email;
-      string pictureFilePath = ((IFileStorage) this.fileStorage).GetPictureFilePath("sponsorlogo.jpg");
+      string pictureFilePath = this.fileStorage.GetPictureFilePath("sponsorlogo.jpg");
       // Falls back to the embedded placeholder when no logo file has been stored, so the image is
       // never left unset.
       if (File.Exists(pictureFilePath))
