@@ -36,7 +36,7 @@ namespace MelriZo
                     .AsSelf();
 
             // Creates a new mapper.  TransientInstance preferred because it can be changed at any time during operations.
-            builder.Register(tempContext => tempContext.Resolve<MapperConfiguration>().CreateMapper()).As<IMapper>();
+            builder.Register(ctx => ctx.Resolve<MapperConfiguration>().CreateMapper()).As<IMapper>();
 
             // Register services.
             builder.RegisterType<AppSettings>().As<IAppSettings>().As<ICryptographyConfig>().As<ICoreAppSettings>().As<ILogoutHandler>().

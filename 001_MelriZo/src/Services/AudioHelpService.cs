@@ -47,18 +47,18 @@ namespace MelriZo.Services
         {
             // The fetched copy is changed and written back; the lookups on the property parse the
             // stored JSON again.
-            var audiHelpStatus = appSettings.AudioHelpPlayStatus;
+            var audioHelpStatus = appSettings.AudioHelpPlayStatus;
             if (appSettings.AudioHelpPlayStatus.ContainsKey(name))
             {
                 var value = appSettings.AudioHelpPlayStatus[name];
                 value++;
-                audiHelpStatus[name] = value;
+                audioHelpStatus[name] = value;
             }
             else
             {
-                audiHelpStatus.Add(name, 1);
+                audioHelpStatus.Add(name, 1);
             }
-            appSettings.AudioHelpPlayStatus = audiHelpStatus;
+            appSettings.AudioHelpPlayStatus = audioHelpStatus;
         }
         #endregion
 
@@ -261,16 +261,16 @@ namespace MelriZo.Services
                 simpleAudioPlayer.Stop();
                 if (disableAutoPlay)
                 {
-                    var audiHelpStatus = appSettings.AudioHelpPlayStatus;
+                    var audioHelpStatus = appSettings.AudioHelpPlayStatus;
                     if (appSettings.AudioHelpPlayStatus.ContainsKey(currentPlayingAudioHelpName))
                     {
-                        audiHelpStatus[currentPlayingAudioHelpName] = 0;
+                        audioHelpStatus[currentPlayingAudioHelpName] = 0;
                     }
                     else
                     {
-                        audiHelpStatus.Add(currentPlayingAudioHelpName, 0);
+                        audioHelpStatus.Add(currentPlayingAudioHelpName, 0);
                     }
-                    appSettings.AudioHelpPlayStatus = audiHelpStatus;
+                    appSettings.AudioHelpPlayStatus = audioHelpStatus;
                 }
                 // Cleared so this clip is no longer reported as Playing.
                 currentPlayingAudioHelpName = "";

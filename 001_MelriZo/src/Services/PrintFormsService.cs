@@ -68,7 +68,7 @@ namespace MelriZo.Services
                 this.currentCategory = currentCategory;
             });
 
-            MessagingCenter.Subscribe<string>(this, "category-cleared", currentCategory =>
+            MessagingCenter.Subscribe<string>(this, "category-cleared", sender =>
             {
                 this.currentCategory = null;
             });

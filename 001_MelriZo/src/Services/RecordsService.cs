@@ -53,16 +53,16 @@ namespace MelriZo.Services
             };
         }
 
-        public async Task DeleteRecord(Record @record)
+        public async Task DeleteRecord(Record record)
         {
-            if (!string.IsNullOrEmpty(@record.Id))
+            if (!string.IsNullOrEmpty(record.Id))
             {
                 var item = new Information
                 {
-                    Id = @record.Id
+                    Id = record.Id
                 };
                 await informationCloudDataService.Delete(item);
-                SendRecordMessage("RecordDeleted", @record);
+                SendRecordMessage("RecordDeleted", record);
             }
         }
 
@@ -107,40 +107,40 @@ namespace MelriZo.Services
         /// A missing Id means create. The record is encrypted with the id taken from a new
         /// Information, and then takes the id the server returns.
         /// </summary>
-        public async Task UpdateRecord(Record @record)
+        public async Task UpdateRecord(Record record)
         {
-            var created = (string.IsNullOrEmpty(@record.Id));
+            var created = (string.IsNullOrEmpty(record.Id));
             var item = new Information
             {
                 OwnerKey = userDataService.CurrentUser.Id
             };
             if (created)
             {
-                @record.Id = item.Id;
+                record.Id = item.Id;
             }
             else
             {
-                item.Id = @record.Id;
+                item.Id = record.Id;
             }
-            item.CategoryId = (byte)@record.CategoryId;
+            item.CategoryId = (byte)record.CategoryId;
             // Encryption happens after the id is set, so the stored JSON contains that id.
-            item.EncryptedJson = cryptographyService.Encrypt(JsonConvert.SerializeObject(@record));
+            item.EncryptedJson = cryptographyService.Encrypt(JsonConvert.SerializeObject(record));
             if (created)
             {
                 Information createdItem = await informationCloudDataService.Create(item);
-                @record.Id = createdItem.Id;
+                record.Id = createdItem.Id;
             }
             else
             {
                 await informationCloudDataService.Update(item);
             }
             // Subscribers tell creation apart from update by the message name.
-            SendRecordMessage(created ? "RecordCreated" : "RecordUpdated", @record);
+            SendRecordMessage(created ? "RecordCreated" : "RecordUpdated", record);
         }
 
-        private void SendRecordMessage(string message, Record @record)
+        private void SendRecordMessage(string message, Record record)
         {
-            MessagingCenter.Send<IRecordsService, Record>(this, message, @record);
+            MessagingCenter.Send<IRecordsService, Record>(this, message, record);
         }
     }
 }

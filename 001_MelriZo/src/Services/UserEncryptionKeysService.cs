@@ -130,10 +130,10 @@ namespace MelriZo.Services
             using (var cryptoProvider = new RNGCryptoServiceProvider())
             {
                 // The IV is 16 random bytes, which is 24 Base64 characters.
-                var saltBytes = new byte[16];
-                cryptoProvider.GetBytes(saltBytes);
+                var ivBytes = new byte[16];
+                cryptoProvider.GetBytes(ivBytes);
 
-                this.symmetricIV = Convert.ToBase64String(saltBytes);
+                this.symmetricIV = Convert.ToBase64String(ivBytes);
             }
         }
 
@@ -143,12 +143,12 @@ namespace MelriZo.Services
             using (var cryptoProvider = new RNGCryptoServiceProvider())
             {
                 // The data key is SaltSize (32) random bytes, so 44 Base64 characters.
-                var saltBytes = new byte[UserEncryptionKeysService.SaltSize];
-                cryptoProvider.GetBytes(saltBytes);
+                var keyBytes = new byte[UserEncryptionKeysService.SaltSize];
+                cryptoProvider.GetBytes(keyBytes);
 
-                this.symmetricDataKey = Convert.ToBase64String(saltBytes);
+                this.symmetricDataKey = Convert.ToBase64String(keyBytes);
 
-                this.encryptedDataKey = CryptographyHelper.EncryptWithKeyPasscode(unlockPhrase, this.symmetricIV, saltBytes, UserEncryptionKeysService.SaltSize);
+                this.encryptedDataKey = CryptographyHelper.EncryptWithKeyPasscode(unlockPhrase, this.symmetricIV, keyBytes, UserEncryptionKeysService.SaltSize);
             }
         }
 

@@ -147,10 +147,10 @@ namespace MelriZo.UI.List
                     var vms = new List<ListRecordViewModel>();
                     foreach(var childCategory in Parameter.Children)
                     {
-                        var vm = (await recordsService.GetRecordsAsync(childCategory))
+                        var childRecords = (await recordsService.GetRecordsAsync(childCategory))
                                                 .Select(r=>new ListRecordViewModel(navigationService, childCategory,r,appAnalyticsService))
                                                 .ToList();
-                        vms.AddRange(vm);
+                        vms.AddRange(childRecords);
                     }
                     // Sorting happens after merging, so records from different children interleave
                     // by title instead of grouping by child.

@@ -17,13 +17,13 @@ namespace MelriZo.UI.List
     /// </summary>
     public class ListRecordViewModel : BaseViewModel
     {
-        private Record @record;
-        public string Id => @record.Id;
+        private Record record;
+        public string Id => record.Id;
 
         private readonly IAppAnalyticsService appAnalyticsService;
         private readonly ICategory category;
         private readonly INavigationService navigationService;
-        public CategoryId CategoryId => @record.CategoryId;
+        public CategoryId CategoryId => record.CategoryId;
         public string Title { get; set; }
         public string Description { get; set; }
         public bool HasDescription => !String.IsNullOrEmpty(Description);
@@ -53,7 +53,7 @@ namespace MelriZo.UI.List
 
         private void OnUpdated(IRecordsService recordsService, Record record)
         {
-            if (record.Id == this.@record.Id)
+            if (record.Id == this.record.Id)
             {
                 // The incoming record replaces the held one, so opening the row afterwards passes
                 // the latest version.
@@ -66,9 +66,9 @@ namespace MelriZo.UI.List
         {
             // Falls back to the category title when no title field exists or its value is empty,
             // so a row never shows a blank title.
-            string title = @record.Fields.FirstOrDefault(f=>f.Role==FieldRole.Title)?.Value ?? category.Title;
+            string title = record.Fields.FirstOrDefault(f=>f.Role==FieldRole.Title)?.Value ?? category.Title;
             if (String.IsNullOrEmpty(title)) title = category.Title;
-            string description = @record.Fields.FirstOrDefault(f=>f.Role==FieldRole.SubTitle)?.Value;
+            string description = record.Fields.FirstOrDefault(f=>f.Role==FieldRole.SubTitle)?.Value;
             // Change notifications are raised only when a value actually differs, which avoids
             // redundant UI refreshes.
             if (this.Title != title) 

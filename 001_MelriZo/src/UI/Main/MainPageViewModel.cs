@@ -90,7 +90,7 @@ namespace MelriZo.UI.Main
 			{
 				// The sponsor display is refreshed only after the profile reload finishes, so it
 				// reads the new sponsor.
-				await userDataService.LoadUserProfile(false).ContinueWith(resultUp => UpdateSponsorProperties());
+				await userDataService.LoadUserProfile(false).ContinueWith(profileLoad => UpdateSponsorProperties());
 			});
 
 			// Refreshes the logo after the sponsor logo file changes.
@@ -330,7 +330,7 @@ namespace MelriZo.UI.Main
 				// Rebuilds the tiles whenever the detailed-financials setting is toggled, so they
 				// reflect the new setting.
 				MessagingCenter.Subscribe<AppSettings, bool>(this, "EnableDetailedFinancials",
-				async (appSettingsMessageCenter, detailedFinancialsEnabled) =>
+				async (sender, detailedFinancialsEnabled) =>
 				{
 					await LoadUI();
 				});

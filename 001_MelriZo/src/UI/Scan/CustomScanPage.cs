@@ -134,9 +134,9 @@ namespace MelriZo.UI.Scan
             try
             {
                 var assembly = typeof(ApplicationConstants).GetTypeInfo().Assembly;
-                var embededAudioResource = assembly.GetManifestResourceStream("BelbeLor.Core.Resources.beep.mp3");
+                var embeddedAudioResource = assembly.GetManifestResourceStream("BelbeLor.Core.Resources.beep.mp3");
                 var player = CrossSimpleAudioPlayer.Current;
-                player.Load(embededAudioResource);
+                player.Load(embeddedAudioResource);
                 player.Play();
             }
             catch (Exception ex)

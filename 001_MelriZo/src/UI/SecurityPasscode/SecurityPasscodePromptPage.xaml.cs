@@ -22,13 +22,13 @@ namespace MelriZo.UI.SecurityPasscode
                 async (vm) => {
                     // Six 50 ms steps give a shake of about 300 ms with amplitude narrowing 15,
                     // 10, 5; each await finishes before the next step starts.
-                    uint timeout = 50;
-                    await this.TranslateTo(-15, 0, timeout);
-                    await this.TranslateTo(15, 0, timeout);
-                    await this.TranslateTo(-10, 0, timeout);
-                    await this.TranslateTo(10, 0, timeout);
-                    await this.TranslateTo(-5, 0, timeout);
-                    await this.TranslateTo(5, 0, timeout);
+                    uint length = 50;
+                    await this.TranslateTo(-15, 0, length);
+                    await this.TranslateTo(15, 0, length);
+                    await this.TranslateTo(-10, 0, length);
+                    await this.TranslateTo(10, 0, length);
+                    await this.TranslateTo(-5, 0, length);
+                    await this.TranslateTo(5, 0, length);
                 }
             );
         }

@@ -19,11 +19,11 @@ namespace MelriZo.UI.Settings
     {
         #region Constructor
 
-        public SettingsPageViewModel(INavigationService navigationService, IAppSettings appSettings, IFingerprint biometricService, IDialogService dialogService, IAudioHelpService audioHelpService, IUserDataService userDataService, IAppAnalyticsService appAnalyticsService)
+        public SettingsPageViewModel(INavigationService navigationService, IAppSettings appSettings, IFingerprint fingerprintService, IDialogService dialogService, IAudioHelpService audioHelpService, IUserDataService userDataService, IAppAnalyticsService appAnalyticsService)
             : base(dialogService)
         {
             this.appSettings = appSettings;
-            this.biometricService = biometricService;
+            this.fingerprintService = fingerprintService;
             this.audioHelpService = audioHelpService;
             this.userDataService = userDataService;
             this.appAnalyticsService = appAnalyticsService;
@@ -184,7 +184,7 @@ namespace MelriZo.UI.Settings
         #region Private Fields
 
         private readonly IAppSettings appSettings;
-        private readonly IFingerprint biometricService;
+        private readonly IFingerprint fingerprintService;
         private readonly IAudioHelpService audioHelpService;
         private readonly IUserDataService userDataService;
         private readonly IAppAnalyticsService appAnalyticsService;
@@ -204,7 +204,7 @@ namespace MelriZo.UI.Settings
 
                 // Passing true asks for availability while allowing fallback to the device
                 // passcode. Only a result of Available counts as support.
-                FingerprintAvailability result = await biometricService.GetAvailabilityAsync(true);
+                FingerprintAvailability result = await fingerprintService.GetAvailabilityAsync(true);
                 // Biometric login is also hidden on emulators and simulators, even when the plugin
                 // reports biometrics as available there.
                 BiometricSupported = result == FingerprintAvailability.Available && DeviceInfo.DeviceType == DeviceType.Physical;

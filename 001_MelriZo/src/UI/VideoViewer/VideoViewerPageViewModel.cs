@@ -73,11 +73,11 @@ namespace MelriZo.UI.VideoViewer
                 alreadyLoaded = true;
                 await ExecuteAsync(async () =>
                 {
-                    var enryptedVideo = fileStorage.GetAttachmentFilePath(Parameter);
-                    videoFilePath = fileStorage.GetDecryptedFilename(enryptedVideo);
+                    var encryptedVideo = fileStorage.GetAttachmentFilePath(Parameter);
+                    videoFilePath = fileStorage.GetDecryptedFilename(encryptedVideo);
                     // Decryption runs synchronously inside the busy wrapper that shows "Loading
                     // Video...".
-                    cryptographyService.DecryptFile(enryptedVideo, videoFilePath);
+                    cryptographyService.DecryptFile(encryptedVideo, videoFilePath);
                     await Device.InvokeOnMainThreadAsync(() => VideoFile = new FileVideoSource { File = $"file://{videoFilePath}" });
                     await Task.CompletedTask;
                 }, "Loading Video...");

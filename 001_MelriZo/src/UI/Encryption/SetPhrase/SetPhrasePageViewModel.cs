@@ -43,13 +43,13 @@ namespace MelriZo.UI.Encryption.SetPhrase
                     {
                         appAnalyticsService.LogEvent("set_security_passcode");
 
-                        var recoveryActionPageOptions = new SetRecoveryPageOptions
+                        var setRecoveryPageOptions = new SetRecoveryPageOptions
                         {
                             SecurityPasscode = EncryptionPasscode.Value,
                             SecurityPasscodeCompleted = this.Parameter
                         };
 
-                        navigationService.Navigate<SetRecoveryPageViewModel, SetRecoveryPageOptions>(recoveryActionPageOptions);
+                        navigationService.Navigate<SetRecoveryPageViewModel, SetRecoveryPageOptions>(setRecoveryPageOptions);
                     }
                 }
                 catch (Exception ex)

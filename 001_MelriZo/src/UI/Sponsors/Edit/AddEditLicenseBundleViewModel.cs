@@ -47,7 +47,7 @@ namespace MelriZo.UI.Sponsors.Edit
         public ICommand SaveCommand { get; }
 
         public ObservableCollection<SponsorLicenseBundleViewModel> LicenseBundles { get; set; }
-        public string AgentId { get; set; }
+        public string SponsorId { get; set; }
         public string Id { get; set; }
 
         void AddValidations()
@@ -94,13 +94,13 @@ namespace MelriZo.UI.Sponsors.Edit
                 {
                     if (Id == null)
                     {
-                        var licenseBundle = await sponsorCloudDataService.AddLicenseBundle(AgentId, quantity.Value, comment.Value);
+                        var licenseBundle = await sponsorCloudDataService.AddLicenseBundle(SponsorId, quantity.Value, comment.Value);
                         var licenseBundleViewModel = mapper.Map<SponsorLicenseBundleViewModel>(licenseBundle);
                         LicenseBundles.Add(licenseBundleViewModel);
                     }
                     else
                     {
-                        var licenseBundle = await sponsorCloudDataService.UpdateLicenseBundle(AgentId, Id, quantity.Value, comment.Value);
+                        var licenseBundle = await sponsorCloudDataService.UpdateLicenseBundle(SponsorId, Id, quantity.Value, comment.Value);
                         // The old entry is found by the Id returned from the cloud.
                         // SingleOrDefault throws if two entries share that Id, and the general
                         // catch below handles it.

@@ -256,7 +256,7 @@ namespace MelriZo.UI.Sponsors.Edit
         {
             var viewModel = new AddEditLicenseBundleViewModel(sponsorCloudDataService, popupNavigation, dialogService, mapper)
             {
-                AgentId = Parameter.Id,
+                SponsorId = Parameter.Id,
                 LicenseBundles = LicenseBundles
             };
             await popupNavigation.PushAsync(new AddEditLicenseBundlePage(viewModel));
@@ -309,7 +309,7 @@ namespace MelriZo.UI.Sponsors.Edit
             var viewModel = new AddEditLicenseBundleViewModel(sponsorCloudDataService, popupNavigation, dialogService, mapper)
             {
                 Id = license.Id,
-                AgentId = Parameter.Id,
+                SponsorId = Parameter.Id,
                 LicenseBundles = LicenseBundles,
                 Quantity = { Value = license.Quantity },
                 Comment = { Value = license.Comment }

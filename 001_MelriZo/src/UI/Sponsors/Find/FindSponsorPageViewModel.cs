@@ -153,11 +153,11 @@ namespace MelriZo.UI.Sponsors.Find
                 // when a result matches, so with no match it keeps its previous value.
                 if (Sponsors?.Result != null)
                 {
-                    foreach (var agent in Sponsors.Result)
+                    foreach (var sponsor in Sponsors.Result)
                     {
-                        agent.IsSelected = agent.Id == value?.Id;
-                        if (agent.IsSelected)
-                            SelectedSponsor = agent;
+                        sponsor.IsSelected = sponsor.Id == value?.Id;
+                        if (sponsor.IsSelected)
+                            SelectedSponsor = sponsor;
                     }
                 }
             }
