@@ -1027,7 +1027,7 @@ Glyph = GetGlyph(glyph)
         /// "fas-" and "mat-" names appear in it together; a caller must apply the prefix rule from
         /// GetFontFamily to tell which font each symbol belongs to.
         /// </summary>
-        public static System.Collections.Generic.IReadOnlyDictionary<string, char> Icons
+        public static IReadOnlyDictionary<string, char> Icons
         {
             // Returns the same dictionary instance the lookups use, typed as read-only, so entries
             // and lookup results here always agree with GetGlyph.

@@ -284,8 +284,7 @@ namespace MelriZo.Services
                         : catsTable.AddRow(true, false);
 
                     // add the field label in first column
-                    WTableCell cell;
-                    cell = currentRow.AddCell();
+                    WTableCell cell = currentRow.AddCell();
                     if (!string.IsNullOrEmpty(labelText))
                     {
                         cell.AddParagraph().AppendText(labelText);

@@ -109,7 +109,7 @@ namespace MelriZo.Services
         /// </summary>
         public async Task UpdateRecord(Record record)
         {
-            var created = (string.IsNullOrEmpty(record.Id));
+            var created = string.IsNullOrEmpty(record.Id);
             var item = new Information
             {
                 OwnerKey = userDataService.CurrentUser.Id

@@ -46,19 +46,19 @@ namespace MelriZo.UI
         /// A new source is built from the current glyph and colour on every read. It is re-read
         /// only when a change to one of its inputs is raised.
         /// </summary>
-        public Xamarin.Forms.FontImageSource BackIconFontImageSource =>
+        public FontImageSource BackIconFontImageSource =>
             IconFontSetup.GetFontImageSource(BackIcon, BackIconColor);
 
-        public Xamarin.Forms.FontImageSource IconFontImageSource =>
+        public FontImageSource IconFontImageSource =>
             IconFontSetup.GetFontImageSource(Icon, IconColor);
 
         /// <summary>
         /// Each read returns a fresh brush, so a colour change shows only after the change
         /// notification.
         /// </summary>
-        public Xamarin.Forms.Brush BackIconBackgroundBrush => new SolidColorBrush(BackIconBackgroundColor);
+        public Brush BackIconBackgroundBrush => new SolidColorBrush(BackIconBackgroundColor);
 
-        public Xamarin.Forms.Brush IconBackgroundBrush => new SolidColorBrush(IconBackgroundColor);
+        public Brush IconBackgroundBrush => new SolidColorBrush(IconBackgroundColor);
 
         public string Text
         {

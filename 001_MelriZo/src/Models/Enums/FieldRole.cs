@@ -1,8 +1,7 @@
 namespace MelriZo.Models.Enums
 {
     /// <summary>
-    /// Stored in a byte. The numeric order (Title 0, Regular 1, SubTitle 2) differs from the
-    /// declared order.
+    /// Stored in a byte.
     /// </summary>
     public enum FieldRole : byte
     {

@@ -33,7 +33,7 @@ namespace MelriZo.UI.Edit
     /// Edit screen for one record: builds one editor per stored field, tracks edits through each
     /// editor's "Value" change, and saves the record when the page disappears or Back is pressed.
     /// </summary>
-    public class EditPageViewModel : BasePageViewModel<Models.Dtos.Record>, IPageEventsViewModel
+    public class EditPageViewModel : BasePageViewModel<Record>, IPageEventsViewModel
     {
         private ICategory category;
         private readonly IRecordsService recordsService;

@@ -80,7 +80,7 @@ namespace MelriZo.UI.InAppPurchase
             IsBusy = true;
             // The success handler is driven by the service's "in-app-purchase-completed" message,
             // not by the awaited SubscribeToItem call, so everything after a purchase happens
-            // here; the subscription is never removed in the shown code.
+            // here; the subscription is never removed.
             MessagingCenter.Subscribe<IInAppPurchaseService>(this, "in-app-purchase-completed", async service =>
             {
                 await dialogService.ShowMessage("Subscription has been successfully activated.", "Subscription");

@@ -71,7 +71,7 @@ namespace MelriZo.UI.List
         {
             // Stays null when the user cancels the sheet or no child can take another form;
             // nothing is then created.
-            ICategory category = null;;
+            ICategory category = null;
             if (Parameter.HasChildren)
             {
                 var availableCats = this.GetAvailableToAdd();

@@ -300,7 +300,7 @@ namespace MelriZo.UI.Main
 
 			// Replacing MainPage discards the current navigation stack, so Back cannot return to
 			// this page.
-			Xamarin.Forms.Application.Current.MainPage = new SigninPage();
+			Application.Current.MainPage = new SigninPage();
 		}
 
 		private void OnManageSponsors()

@@ -58,7 +58,7 @@ namespace MelriZo.UI.Scan
                                 .Assign(out zxing)
                                 .Invoke(view =>
                                 {
-                                    view.OnScanResult += (ZXing.Result result) =>
+                                    view.OnScanResult += (Result result) =>
                                     {
                                         // The scanner raises results off the UI thread, so
                                         // handling is marshalled to the main thread before

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using MelriZo.Resx;
+using MelriZo.Services;
 using MelriZo.Services.Interfaces;
 using MelriZo.UI.Encryption.Reset;
 using Rg.Plugins.Popup.Contracts;
@@ -165,7 +166,7 @@ namespace MelriZo.UI.SecurityPasscode
             try
             {
                 var isValid = !string.IsNullOrEmpty(CryptographyHelper.DecryptKeyWithPasscode(Passcode.Value, iv,
-                    Convert.FromBase64String(securityPassCodeVerification), 32));
+                    Convert.FromBase64String(securityPassCodeVerification), UserEncryptionKeysService.SaltSize));
                 if (isValid)
                 {
                     // Callers read this key to decide whether to prompt again, so it is written

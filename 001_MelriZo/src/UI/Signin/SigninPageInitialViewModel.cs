@@ -40,7 +40,7 @@ namespace MelriZo.UI.Signin
 
                 if (environmentService.Config == null)
                 {
-                    if (await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Cloud Configuration", "The application could not load the environment configuration for the cloud services, and this configuration is required to run the application.  This is generally due to some sort of internet connectivity issue.  Do you want to retry?", "Retry", "Cancel"))
+                    if (await Application.Current.MainPage.DisplayAlert("Cloud Configuration", "The application could not load the environment configuration for the cloud services, and this configuration is required to run the application.  This is generally due to some sort of internet connectivity issue.  Do you want to retry?", "Retry", "Cancel"))
                     {
                         // Each retry rebuilds the container and starts a new scope; there is no
                         // limit, so the user can retry as often as they like.

@@ -12,7 +12,6 @@ namespace MelriZo.UI.Tiles
     using MelriZo.UI.List;
     using System.Linq;
     using Xamarin.Forms;
-    using ICategory = MelriZo.Models.Interfaces.ICategory;
     using BelbeLor.Core.UI.ViewModels;
     using BelbeLor.Core.UI.Interfaces;
 

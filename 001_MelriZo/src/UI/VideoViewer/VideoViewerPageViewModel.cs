@@ -79,7 +79,6 @@ namespace MelriZo.UI.VideoViewer
                     // Video...".
                     cryptographyService.DecryptFile(encryptedVideo, videoFilePath);
                     await Device.InvokeOnMainThreadAsync(() => VideoFile = new FileVideoSource { File = $"file://{videoFilePath}" });
-                    await Task.CompletedTask;
                 }, "Loading Video...");
             }
         }

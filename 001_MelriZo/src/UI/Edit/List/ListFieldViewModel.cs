@@ -22,7 +22,7 @@ namespace MelriZo.UI.Edit.List
             field = recordField;
             ListOptions = listOptions;
             // An unnamed enum value gives an empty name, so the resource lookup gets an empty key.
-            var name = System.Enum.GetName(typeof(FieldNameId), field.FieldNameId) ?? "";
+            var name = Enum.GetName(typeof(FieldNameId), field.FieldNameId) ?? "";
             title = FieldResources.ResourceManager.GetString(name);
             // The picker prompt is fixed here from the title and does not follow later changes to
             // Title.

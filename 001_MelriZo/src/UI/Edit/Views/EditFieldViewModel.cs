@@ -90,13 +90,13 @@ namespace MelriZo.UI.Edit.Views
         
         private async void OnMenu()
         {
-            var result = await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(
-                Resx.AppResources.SelectAction, Resx.AppResources.Cancel,
-                null, Resx.AppResources.RenameField, Resx.AppResources.Delete, Resx.AppResources.Clear);
+            var result = await Application.Current.MainPage.DisplayActionSheet(
+                AppResources.SelectAction, AppResources.Cancel,
+                null, AppResources.RenameField, AppResources.Delete, AppResources.Clear);
 
-            if (result == Resx.AppResources.Delete) await editPage.DeleteField(this, field);
+            if (result == AppResources.Delete) await editPage.DeleteField(this, field);
             // Clearing sets null rather than an empty string; HasValue treats both alike.
-            if (result == Resx.AppResources.Clear) Value = null;
+            if (result == AppResources.Clear) Value = null;
         }
 
         private void SetTitle()

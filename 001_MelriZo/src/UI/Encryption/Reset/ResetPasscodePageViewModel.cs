@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using MelriZo.Models.Dtos;
+using MelriZo.Services;
 using MelriZo.Services.Interfaces;
 using BelbeLor.Core.Cryptography;
 using BelbeLor.Core.Data.Interfaces;
@@ -81,7 +82,7 @@ namespace MelriZo.UI.Encryption.Reset
                 // not true, the user stays here.
                 securityPasscodeService.PromptForSecurityPasscode(result =>
                 {
-                    if (result == true)
+                    if (result)
                     {
                         navigationService.Navigate<UI.Main.MainPageViewModel>(true);
                     }
@@ -157,7 +158,7 @@ namespace MelriZo.UI.Encryption.Reset
                             RecoveryQuestionAnswer.Value,
                             ivBase64,
                             Convert.FromBase64String(recoveryData.RecoverySymmetricDataKey),
-                            32);
+                            UserEncryptionKeysService.SaltSize);
 
                 // Only reached when decryption did not throw, so the new passcode fields stay
                 // hidden until a correct answer is given.
@@ -232,14 +233,14 @@ namespace MelriZo.UI.Encryption.Reset
                 recoveryQuestionAnswer,
                 symmetricIV,
                 Convert.FromBase64String(recoverySymmetricDataKey),
-                32);
+                UserEncryptionKeysService.SaltSize);
 
             // encryptedDataKeyForUser = symmetricKey encrypted with the user's new security passcode
             var encryptedDataKeyForUser = CryptographyHelper.EncryptWithKeyPasscode(
                 newSecurityPasscode,
                 symmetricIV,
                 Convert.FromBase64String(symmetricKeyBase64),
-                32,
+                UserEncryptionKeysService.SaltSize,
                 5000);
 
             // decrypt private RSA key
@@ -247,7 +248,7 @@ namespace MelriZo.UI.Encryption.Reset
                 symmetricKeyBase64,
                 symmetricIV,
                 Convert.FromBase64String(recoveryData.RsaPrivateKey),
-                32);
+                UserEncryptionKeysService.SaltSize);
 
             // The decrypted RSA key is Base64 of UTF-16 text holding the key XML, hence Unicode
             // rather than UTF-8.

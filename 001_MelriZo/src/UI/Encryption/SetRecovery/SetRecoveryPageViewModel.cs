@@ -18,7 +18,7 @@ namespace MelriZo.UI.Encryption.SetRecovery
         public Func<System.Threading.Tasks.Task> SecurityPasscodeCompleted { get; set; }
     }
 
-    public class SetRecoveryPageViewModel : BaseViewModel, IPageViewModel<SetRecoveryPageOptions>, IPageViewModel
+    public class SetRecoveryPageViewModel : BaseViewModel, IPageViewModel<SetRecoveryPageOptions>
     {
         public ValidatableObject<string> RecoveryQuestion { get; } = new ValidatableObject<string>();
 

@@ -26,7 +26,7 @@ namespace MelriZo.UI.Registration.AppStore
             // together or the two download paths diverge.
             ShareAppDownloadCommand = new Command(async () =>await Share.RequestAsync(new ShareTextRequest
             {
-                Text = $"Please download the EZ Estate application using this link. https://download.example/app",
+                Text = "Please download the EZ Estate application using this link. https://download.example/app",
                 Title = "EZ Estate App"
             }));
         }

@@ -777,7 +777,7 @@ namespace MelriZo.UI.Sponsors.Edit
                             // thread; the awaited work before it may resume on another thread.
                             MainThread.BeginInvokeOnMainThread(() =>
                             {
-                                Image = ImageSource.FromFile(thumbnailFileName); ;
+                                Image = ImageSource.FromFile(thumbnailFileName);
                             });
                         }
                     }

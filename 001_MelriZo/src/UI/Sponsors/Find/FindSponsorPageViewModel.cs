@@ -378,8 +378,8 @@ namespace MelriZo.UI.Sponsors.Find
     /// </summary>
     public class PlaceTypeColorConverter : IValueConverter
     {
-        readonly Xamarin.Forms.Color registeredColor = Color.FromHex("#4C6DA9");
-        readonly Xamarin.Forms.Color notRegisteredColor = Color.FromHex("#FF9933");
+        readonly Color registeredColor = Color.FromHex("#4C6DA9");
+        readonly Color notRegisteredColor = Color.FromHex("#FF9933");
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

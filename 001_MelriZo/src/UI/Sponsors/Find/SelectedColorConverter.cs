@@ -9,8 +9,8 @@ namespace MelriZo.UI.Sponsors.Find
     /// </summary>
     public class SelectedColorConverter : IValueConverter
     {
-        readonly Xamarin.Forms.Color selectedColor = Color.FromHex("#DDE6F5");
-        readonly Xamarin.Forms.Color notSelectedColor = Color.Transparent;
+        readonly Color selectedColor = Color.FromHex("#DDE6F5");
+        readonly Color notSelectedColor = Color.Transparent;
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

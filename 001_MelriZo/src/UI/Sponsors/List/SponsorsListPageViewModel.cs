@@ -69,7 +69,7 @@ namespace MelriZo.UI.Sponsors.List
                 {
                     // ItemData is cast with as, so a tapped item that is not a Sponsor is passed
                     // on as null.
-                    navigationService.Navigate<EditSponsorPageViewModel, Sponsor>((eventArgs.ItemData as Sponsor), true);
+                    navigationService.Navigate<EditSponsorPageViewModel, Sponsor>(eventArgs.ItemData as Sponsor, true);
                 });
         }
 
