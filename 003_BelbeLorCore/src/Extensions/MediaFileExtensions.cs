@@ -12,9 +12,7 @@ namespace BelbeLor.Core.Extensions
         public static string GetIdFileName(this MediaFile file, string id)
         {
             FileInfo f = new FileInfo(file.Path);            
-            var newFilename = id + f.Extension;
-
-            return newFilename;
+            return id + f.Extension;
         }
     }
 }

@@ -25,7 +25,7 @@ namespace BelbeLor.Core.Services
         /// <summary>
         /// Storage key for the audience in use when tokens were saved, not the audience itself.
         /// </summary>
-        private const string BearerTokenAudience = "bearer_token_audience";
+        private const string BearerTokenAudienceKey = "bearer_token_audience";
 
         private string auth0Domain;
         private string auth0ClientId;
@@ -138,7 +138,7 @@ namespace BelbeLor.Core.Services
         public async Task CheckBearerAudienceChange()
         {
             var tokens = await GetAuthTokens();
-            var audience = await SecureStorage.GetAsync(BearerTokenAudience);
+            var audience = await SecureStorage.GetAsync(BearerTokenAudienceKey);
 
             if (tokens.HaveValues && audience != null)
             {
@@ -161,10 +161,10 @@ namespace BelbeLor.Core.Services
                 return null;
             }
 
-            var e = new JwtSecurityToken(AuthTokens.BearerToken);
-            var vt = e.ValidTo.Subtract(DateTime.UtcNow);
+            var jwtToken = new JwtSecurityToken(AuthTokens.BearerToken);
+            var timeLeft = jwtToken.ValidTo.Subtract(DateTime.UtcNow);
 
-            if (vt.TotalMinutes < 5)
+            if (timeLeft.TotalMinutes < 5)
             {
                 await RefreshTokenAsync();
             }
@@ -178,7 +178,7 @@ namespace BelbeLor.Core.Services
             {
                 // The remote logout runs only when both tokens are stored, but the local cleanup
                 // always runs. The outer catch means this method never throws.
-                var tokens = (await GetAuthTokens());
+                var tokens = await GetAuthTokens();
 
                 if (tokens.HaveValues)
                 {
@@ -285,19 +285,17 @@ namespace BelbeLor.Core.Services
                 await SecureStorage.SetAsync(RefreshTokenKey, tokens.RefreshToken);
             }
 
-            await SecureStorage.SetAsync(BearerTokenAudience, environmentService.Config.BearTokenAudience);
+            await SecureStorage.SetAsync(BearerTokenAudienceKey, environmentService.Config.BearTokenAudience);
         }
 
         private async Task<AuthTokens> GetAuthTokens()
         {
             // Missing keys come back null, which makes HaveValues false.
-            AuthTokens tokens = new AuthTokens
+            return new AuthTokens
             {
                 BearerToken = await SecureStorage.GetAsync(BearerTokenKey),
                 RefreshToken = await SecureStorage.GetAsync(RefreshTokenKey)
             };
-
-            return tokens;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace BelbeLor.Core.Services
                 Directory.CreateDirectory(picturePath);
             }
 
-            using (var fileStream = new FileStream(newFilePath, FileMode.Create, System.IO.FileAccess.Write))
+            using (var fileStream = new FileStream(newFilePath, FileMode.Create, FileAccess.Write))
             {
                 await imageStream.CopyToAsync(fileStream);
             }
@@ -91,7 +91,7 @@ namespace BelbeLor.Core.Services
                 Directory.CreateDirectory(picturePath);
             }
 
-            using (var fileStream = new FileStream(newFilePath, FileMode.Create, System.IO.FileAccess.Write))
+            using (var fileStream = new FileStream(newFilePath, FileMode.Create, FileAccess.Write))
             {
                 await imageStream.CopyToAsync(fileStream);
             }
@@ -129,7 +129,7 @@ namespace BelbeLor.Core.Services
                 Directory.CreateDirectory(attachmentsPath);
             }
 
-            using (var fileStream = new FileStream(newFilePath, FileMode.Create, System.IO.FileAccess.Write))
+            using (var fileStream = new FileStream(newFilePath, FileMode.Create, FileAccess.Write))
             {
                 await sourceFileStream.CopyToAsync(fileStream);
             }
@@ -146,9 +146,7 @@ namespace BelbeLor.Core.Services
 
         public string CreateTempImage(string filename)
         {
-            var file = ImageHelper.CreateTempImage(filename);
-
-            return file;
+            return ImageHelper.CreateTempImage(filename);
         }
 
         public Stream GetFileStream(string filePath, bool writeableStream = false)
@@ -298,7 +296,7 @@ namespace BelbeLor.Core.Services
                     Title = fileInfo.Name,
                     File = new ShareFile(file)
                 };
-                await Xamarin.Essentials.Share.RequestAsync(request);
+                await Share.RequestAsync(request);
             }
         }
 
@@ -364,7 +362,7 @@ namespace BelbeLor.Core.Services
             var file = new FileInfo(filename);
 
             // Removes every ".aes" in the name, not only the trailing one.
-            return Path.Combine(file.DirectoryName, file.Name.Replace(EncryptedFileExtension, "") ?? "");
+            return Path.Combine(file.DirectoryName, file.Name.Replace(EncryptedFileExtension, ""));
         }
 
         private string GetPicturesStoragePath()
@@ -395,7 +393,7 @@ namespace BelbeLor.Core.Services
                 }
                 catch (Exception exception)
                 {
-                    var props = new System.Collections.Generic.Dictionary<string, string>
+                    var props = new Dictionary<string, string>
                     {
                         {"Filename", thumbFilename}
                     };

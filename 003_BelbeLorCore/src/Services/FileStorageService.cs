@@ -32,7 +32,7 @@ namespace BelbeLor.Core.Services
                 Directory.CreateDirectory(picturePath);
             }
 
-            using (var fileStream = new FileStream(newFilePath, FileMode.Create, System.IO.FileAccess.Write))
+            using (var fileStream = new FileStream(newFilePath, FileMode.Create, FileAccess.Write))
             {
                 await imageStream.CopyToAsync(fileStream);
             }
@@ -68,7 +68,7 @@ namespace BelbeLor.Core.Services
                 Directory.CreateDirectory(attachmentsPath);
             }
 
-            using (var fileStream = new FileStream(newFilePath, FileMode.Create, System.IO.FileAccess.Write))
+            using (var fileStream = new FileStream(newFilePath, FileMode.Create, FileAccess.Write))
             {
                 await sourceFileStream.CopyToAsync(fileStream);
             }
@@ -80,9 +80,7 @@ namespace BelbeLor.Core.Services
 
         public string CreateTempImage(string filename)
         {
-            var file = ImageHelper.CreateTempImage(filename);
-
-            return file;
+            return ImageHelper.CreateTempImage(filename);
         }
 
         public async Task SaveAgentLogo(string filename)
@@ -139,9 +137,7 @@ namespace BelbeLor.Core.Services
                     var thumbFile = GetPictureThumbnailFilename(filename);
                     await ImageService.Instance.InvalidateCacheEntryAsync(thumbFile, CacheType.All, true);
 
-                    var thumbnail = ImageHelper.GenerateThumbnail(pictureFullPath, thumbFile);
-
-                    return thumbnail;
+                    return ImageHelper.GenerateThumbnail(pictureFullPath, thumbFile);
                 }
             }
 
@@ -193,7 +189,7 @@ namespace BelbeLor.Core.Services
                 Title = file.Name,
                 File = new ShareFile(filename)
             };
-            await Xamarin.Essentials.Share.RequestAsync(request);
+            await Share.RequestAsync(request);
         }
 
         public Stream OpenReadStream(string filename)

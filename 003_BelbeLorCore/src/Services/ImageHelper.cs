@@ -36,11 +36,11 @@ namespace BelbeLor.Core.Services
                             {
                                 // Division is done in double before truncating to int, so integer
                                 // division cannot zero the ratio.
-                                newHeight = (int)(bitmap.Height * ((double)newWidth / (double)bitmap.Width));
+                                newHeight = (int)(bitmap.Height * ((double)newWidth / bitmap.Width));
                             }
                             else
                             {
-                                newWidth = (int)(bitmap.Width * ((double)newHeight / (double)bitmap.Height));
+                                newWidth = (int)(bitmap.Width * ((double)newHeight / bitmap.Height));
                             }
 
                             var info = new SKImageInfo(newWidth, newHeight);
@@ -119,7 +119,7 @@ namespace BelbeLor.Core.Services
             var filenameWithPath = FileHelper.GetPictureFilePath(filename);
 
             //Save temp file editor picture
-            var tempEditFilename = System.IO.Path.Combine(FileHelper.GetPicturesCacheStoragePath(), file.Name.Replace(file.Extension, "_edit.jpg"));
+            var tempEditFilename = Path.Combine(FileHelper.GetPicturesCacheStoragePath(), file.Name.Replace(file.Extension, "_edit.jpg"));
             try
             {
                 // File.Copy without overwrite throws if the target exists, so any earlier edit
@@ -130,7 +130,7 @@ namespace BelbeLor.Core.Services
                 }
                 File.Copy(filenameWithPath, tempEditFilename);
             }
-            catch (System.IO.IOException exc)
+            catch (IOException exc)
             {
                  Crashes.TrackError(exc
                                         , new Dictionary<string, string>
@@ -156,7 +156,7 @@ namespace BelbeLor.Core.Services
                 {
                     File.Delete(fileWithPath);
                 }
-                catch(System.Exception exc)
+                catch(Exception exc)
                 {
                     var properties = new Dictionary<string,string>
                     {
@@ -181,7 +181,7 @@ namespace BelbeLor.Core.Services
                 {
                     File.Delete(fileWithPath);
                 }
-                catch(System.Exception exc)
+                catch(Exception exc)
                 {
                     var properties = new Dictionary<string,string>
                     {
@@ -216,7 +216,7 @@ namespace BelbeLor.Core.Services
             string newFileFullPath = Path.Combine(savePath, filename);
 
             var thumbFile = FileHelper.GetPictureThumbnailFilename(ApplicationConstants.SponsorLogoFilename);            
-            System.IO.File.Copy(newFileFullPath, Path.Combine(savePath, ApplicationConstants.SponsorLogoFilename), true);            
+            File.Copy(newFileFullPath, Path.Combine(savePath, ApplicationConstants.SponsorLogoFilename), true);            
             GenerateThumbnail(newFileFullPath, thumbFile);
             await ImageService.Instance.InvalidateCacheEntryAsync(thumbFile, CacheType.All, true);
         }
