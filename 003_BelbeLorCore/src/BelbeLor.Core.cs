@@ -8,8 +8,7 @@ using Plugin.Media.Abstractions;
 namespace BelbeLor.Core
 {
     /// <summary>
-    /// Analytics event names; the member names themselves are likely what gets reported, so
-    /// renaming one splits its history.
+    /// Analytics event names.
     /// </summary>
     public enum AnalyticEvents
     {

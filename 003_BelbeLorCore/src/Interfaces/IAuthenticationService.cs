@@ -3,6 +3,10 @@ using System.Threading.Tasks;
 
 namespace BelbeLor.Core.Interfaces
 {
+    /// <summary>
+    /// Initialize must run before the other members so that logout handlers and biometrics are
+    /// wired in.
+    /// </summary>
     public interface IAuthenticationService
     {
         /// <summary>
@@ -17,6 +21,7 @@ namespace BelbeLor.Core.Interfaces
     }
 
     /// <summary>
+    /// Each registered handler clears its own state when the user logs out.
     /// AuthenticationServiceBase calls every registered handler in turn and tracks each failure
     /// instead of propagating it.
     /// </summary>

@@ -2,6 +2,10 @@ using Plugin.Media.Abstractions;
 
 namespace BelbeLor.Core.Interfaces
 {
+    /// <summary>
+    /// Persisted user settings. The two timestamps mark the last data and agent pulls and are used
+    /// for incremental syncing.
+    /// </summary>
     public interface ICoreAppSettings
     {
         int MaxRetries { get; }

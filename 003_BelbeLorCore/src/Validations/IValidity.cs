@@ -10,7 +10,7 @@ namespace BelbeLor.Core.Validations
         bool IsValid { get; set; }
 
         /// <summary>
-        /// Returns the new validity; the implementation shown also raises PropertyChanged for its
+        /// Returns the new validity; ValidatableObject also raises PropertyChanged for its
         /// results.
         /// </summary>
         bool Validate();
