@@ -9,13 +9,13 @@ namespace BelbeLor.Core.Cryptography
     {
         public static string Encrypt(byte[] dataToEncryptBytes, string key, string iv, int saltSize)
         {
-            byte[] buffer = GenerateRandomBytes(saltSize);
+            byte[] salt = GenerateRandomBytes(saltSize);
 
             using (var aes = GetAesCryptoService(key, iv))
             using (var memoryStream = new MemoryStream())
             {
 
-                memoryStream.Write(buffer, 0, buffer.Length);
+                memoryStream.Write(salt, 0, salt.Length);
                 var cs = new CryptoStream(memoryStream, aes.CreateEncryptor(), CryptoStreamMode.Write);
                 cs.Write(dataToEncryptBytes, 0, dataToEncryptBytes.Length);
                 cs.FlushFinalBlock();
@@ -26,13 +26,13 @@ namespace BelbeLor.Core.Cryptography
 
         public static string EncryptWithKeyPasscode(string passcode, string iv, byte[] dataToEncrypt, int saltSize, int iterationCount = 5000)
         {
-            byte[] buffer = GenerateRandomBytes(saltSize);
+            byte[] salt = GenerateRandomBytes(saltSize);
 
-            var aes = GetAesCryptoServiceWithKeyIteration(passcode, iv, iterationCount, buffer);
+            var aes = GetAesCryptoServiceWithKeyIteration(passcode, iv, iterationCount, salt);
 
             using (var memoryStream = new MemoryStream())
             {
-                memoryStream.Write(buffer, 0, buffer.Length);
+                memoryStream.Write(salt, 0, salt.Length);
                 memoryStream.Write(BitConverter.GetBytes(iterationCount), 0, 4);
                 
                 var cs = new CryptoStream(memoryStream, aes.CreateEncryptor(), CryptoStreamMode.Write);
@@ -47,12 +47,12 @@ namespace BelbeLor.Core.Cryptography
         private static byte[] DecryptWithPasscode(string passcode, string iv, byte[] encryptedData, int saltSize)
         {
 
-            byte[] buffer = new byte[saltSize];
-            Buffer.BlockCopy(encryptedData, 0, buffer, 0, saltSize);
+            byte[] salt = new byte[saltSize];
+            Buffer.BlockCopy(encryptedData, 0, salt, 0, saltSize);
 
             var iterationCount = BitConverter.ToInt32(encryptedData, saltSize);
 
-            var aes = GetAesCryptoServiceWithKeyIteration(passcode, iv, iterationCount, buffer);
+            var aes = GetAesCryptoServiceWithKeyIteration(passcode, iv, iterationCount, salt);
 
             using (MemoryStream ms = new MemoryStream())
             {
@@ -112,14 +112,13 @@ namespace BelbeLor.Core.Cryptography
 
         public static AesManaged GetAesCryptoService(string key, string iv)
         {
-            var aes = new AesManaged
+            return new AesManaged
             {
                 Mode = CipherMode.CBC,
                 Padding = PaddingMode.ISO10126,
                 Key = Convert.FromBase64String(key),
                 IV = Convert.FromBase64String(iv)
             };
-            return aes;
         }
 
         public static byte[] GenerateRandomBytes(int size)
@@ -140,14 +139,14 @@ namespace BelbeLor.Core.Cryptography
 
         private static AesManaged GetAesCryptoServiceWithKeyIteration(string passcode, string iv, int iterationCount, byte[] salt)
         {
-            var p = new Rfc2898DeriveBytes(passcode, salt, iterationCount);
+            var keyDerivation = new Rfc2898DeriveBytes(passcode, salt, iterationCount);
 
             var bIv = Convert.FromBase64String(iv);
             return new AesManaged
             {
                 Mode = CipherMode.CBC,
                 Padding = PaddingMode.ISO10126,
-                Key = p.GetBytes(32),
+                Key = keyDerivation.GetBytes(32),
                 IV = bIv
             };
         }

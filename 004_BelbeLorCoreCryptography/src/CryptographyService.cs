@@ -41,10 +41,10 @@ namespace BelbeLor.Core.Cryptography
 
                 var buff = new byte[FileBufferSize];
 
-                int readBufferSize;
-                while ((readBufferSize = fsInputFile.Read(buff, 0, buff.Length)) > 0)
+                int bytesRead;
+                while ((bytesRead = fsInputFile.Read(buff, 0, buff.Length)) > 0)
                 {
-                    cs.Write(buff, 0, readBufferSize);
+                    cs.Write(buff, 0, bytesRead);
                 }
             }
             finally
@@ -75,11 +75,11 @@ namespace BelbeLor.Core.Cryptography
             using (var fsOutputFile = new FileStream(outputFilename, FileMode.Create))
             {
 
-                int readBufferSize;
+                int bytesRead;
                 byte[] buff = new byte[FileBufferSize];
-                while ((readBufferSize = cs.Read(buff, 0, buff.Length)) > 0)
+                while ((bytesRead = cs.Read(buff, 0, buff.Length)) > 0)
                 {
-                    fsOutputFile.Write(buff, 0, readBufferSize);
+                    fsOutputFile.Write(buff, 0, bytesRead);
                 }
 
                 fsOutputFile.Close();

@@ -5,7 +5,7 @@ namespace BelbeLor.Core.Cryptography
     public interface ICryptographyService
     {
         string Encrypt(string dataToEncrypt);
-        public void EncryptFile(string filename, string outputFilename);
+        void EncryptFile(string filename, string outputFilename);
 
         string Decrypt(string dataToDecrypt);
         void DecryptFile(string sourceFilename, string outputFilename);
