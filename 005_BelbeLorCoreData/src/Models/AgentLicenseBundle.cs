@@ -1,8 +1,7 @@
 namespace BelbeLor.Core.Data.Models
 {
     /// <summary>
-    /// A batch of licences; the date fields are longs, like the Unix-second timestamps used
-    /// elsewhere.
+    /// A batch of licences.
     /// </summary>
     public class AgentLicenseBundle
     {

@@ -92,8 +92,7 @@ namespace BelbeLor.Core.Data.Services
         {
             var requestJsonBody = JsonConvert.SerializeObject(new { Quantity = quantity, Comment = comment });
             var responseJson = await RestApiService.Post(requestJsonBody, agentId + "/licenses");
-            var bundle = JsonConvert.DeserializeObject<AgentLicenseBundle>(responseJson);
-            return bundle;
+            return JsonConvert.DeserializeObject<AgentLicenseBundle>(responseJson);
         }
 
         /// <summary>
@@ -105,8 +104,7 @@ namespace BelbeLor.Core.Data.Services
         {
             var requestJsonBody = JsonConvert.SerializeObject(new { Quantity = quantity, Comment = comment, Id = id });
             var responseJson = await RestApiService.Put(requestJsonBody, agentId + "/licenses");
-            var bundle = JsonConvert.DeserializeObject<AgentLicenseBundle>(responseJson);
-            return bundle;
+            return JsonConvert.DeserializeObject<AgentLicenseBundle>(responseJson);
         }
     }
 }

@@ -56,8 +56,7 @@ namespace BelbeLor.Core.Data.Services {
             var response = await client.PostAsync(uri, form);
             if (response.IsSuccessStatusCode) {
                 var attachmentUploadJson = await response.Content.ReadAsStringAsync();
-                var attachmentUpload = JsonConvert.DeserializeObject<AttachmentUpload>(attachmentUploadJson);
-                return attachmentUpload;
+                return JsonConvert.DeserializeObject<AttachmentUpload>(attachmentUploadJson);
             }
 
             // On failure the response body is returned as ErrorMessage rather than throwing.

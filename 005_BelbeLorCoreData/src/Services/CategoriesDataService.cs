@@ -42,8 +42,7 @@ namespace BelbeLor.Core.Data.Services
             var items = await GetContentsCategories();
             // SingleOrDefault throws if two categories share an id and returns null if none match,
             // as does a list that could not be loaded.
-            var category = items?.SingleOrDefault(c => c.Id == id);
-            return category;
+            return items?.SingleOrDefault(c => c.Id == id);
         }
 
         public async Task ClearCache() {

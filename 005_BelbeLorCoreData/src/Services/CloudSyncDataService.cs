@@ -248,7 +248,7 @@ namespace BelbeLor.Core.Data.Services
 
             // The set is cleared first, so it holds exactly the attachments whose IsSyncedToCloud
             // is false right now.
-            itemsToProcess.UnionWith(new HashSet<string>(pendingAttachments));
+            itemsToProcess.UnionWith(pendingAttachments);
         }
 
         async Task PushChangesToCloud(CancellationToken token)
@@ -305,13 +305,13 @@ namespace BelbeLor.Core.Data.Services
 
             var pendingAttachments = (await attachmentDataService.GetDbEntities(i => i.NeedsUploadingToCloud || i.NeedsDownloadingFromCloud))
                 .Select(i => i.Id);
-            var pendings = new HashSet<string>(pendingAttachments.ToList());
+            var pendingIds = new HashSet<string>(pendingAttachments.ToList());
 
 
-            var itemsToProcess = pendings.ToArray();
+            var attachmentIds = pendingIds.ToArray();
 
             // Parallel loop
-            await itemsToProcess.ParallelForEachAsync(async (id) =>
+            await attachmentIds.ParallelForEachAsync(async (id) =>
             {
                 try
                 {
@@ -464,8 +464,6 @@ namespace BelbeLor.Core.Data.Services
                 {
                     dbItem.IsNew = false;
                     dbItem.IsSyncedToCloud = true;
-                    // The false argument is passed here, while UpdateDbItem in ProcessAttachments
-                    // passes true.
                     await dataService.UpdateDbItem(dbItem, false);
                 }
             }
@@ -519,7 +517,7 @@ namespace BelbeLor.Core.Data.Services
 
                 // This is true whenever the Wi-Fi-only setting is off. When it is on, it is true
                 // only with a Wi-Fi or Ethernet profile.
-                return !appSettings.EnableAttachmentsOnWifi  || ((appSettings.EnableAttachmentsOnWifi & connectedToWifi));
+                return !appSettings.EnableAttachmentsOnWifi || (appSettings.EnableAttachmentsOnWifi && connectedToWifi);
             }
         }
 

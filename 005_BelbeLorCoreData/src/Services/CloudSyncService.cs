@@ -121,8 +121,8 @@ namespace BelbeLor.Core.Data.Services
 
             if (syncTimer != null)
             {
-                syncTimer?.Change(-1, -1);
-                syncTimer?.Dispose();
+                syncTimer.Change(-1, -1);
+                syncTimer.Dispose();
                 syncTimer = null;
             }
 

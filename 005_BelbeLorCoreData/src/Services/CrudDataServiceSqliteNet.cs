@@ -29,17 +29,17 @@ namespace BelbeLor.Core.Data.Services
         public async Task<IList<T>> GetList()
         {
             // Soft-deleted rows are skipped here but stay in the table until sync removes them.
-            var databaseEntity = await dbContext.Table<TE>()
+            var databaseEntities = await dbContext.Table<TE>()
                 .Where(i => !i.IsDeleted)
                 .ToListAsync();
 
             IList<T> items;
             // The cloud is only asked when the table has no row at all, so rows deleted here but
             // not yet synced are neither inserted again nor brought back.
-            if (databaseEntity.Count > 0 || await dbContext.Table<TE>().CountAsync() > 0)
+            if (databaseEntities.Count > 0 || await dbContext.Table<TE>().CountAsync() > 0)
             {
                 items = new List<T>();
-                foreach (var entity in databaseEntity)
+                foreach (var entity in databaseEntities)
                 {
                     items.Add(JsonConvert.DeserializeObject<T>(entity.Json));
                 }

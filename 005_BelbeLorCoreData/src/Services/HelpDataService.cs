@@ -23,9 +23,7 @@ namespace BelbeLor.Core.Data.Services
         public async Task<IList<HelpTitle>> GetHelpTitles()
         {
             var helpTitleJson = await restApiService.Get();
-            var items = JsonConvert.DeserializeObject<IList<HelpTitle>>(helpTitleJson);
-
-            return items;
+            return JsonConvert.DeserializeObject<IList<HelpTitle>>(helpTitleJson);
         }
 
         public async Task<HelpDetail> Get(string id)
@@ -36,8 +34,7 @@ namespace BelbeLor.Core.Data.Services
             // A null response yields null rather than throwing.
             if (helpDetailJson != null)
             {
-                var helpDetail = JsonConvert.DeserializeObject<HelpDetail>(helpDetailJson);
-                return helpDetail;
+                return JsonConvert.DeserializeObject<HelpDetail>(helpDetailJson);
             }
 
             return null;

@@ -23,8 +23,7 @@ namespace BelbeLor.Core.Data.Services
             // Options are posted as JSON to the "locations" path and the raw response string is
             // returned.
             var data = JsonConvert.SerializeObject(options);
-            var result = await InvokeRequest(InvokeHttpVerb.Post, data, "locations");
-            return result;
+            return await InvokeRequest(InvokeHttpVerb.Post, data, "locations");
         }
     }
 }

@@ -197,8 +197,7 @@ namespace BelbeLor.Core.Data.Services
             var json = await restApiService.Get(parameters);
             if (json != null)
             {
-                var items = JsonConvert.DeserializeObject<IList<UserSearchResult>>(json);
-                return items;
+                return JsonConvert.DeserializeObject<IList<UserSearchResult>>(json);
             }
 
             // A null response gives an empty list rather than null.

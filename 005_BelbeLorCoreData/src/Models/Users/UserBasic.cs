@@ -15,7 +15,7 @@ namespace BelbeLor.Core.Data.Models.Users
         public string Email { get; set; }
 
         /// <summary>
-        /// Always two spaces between parts; a null MiddleInitial gives "First  Last", and null
+        /// Parts are joined by single spaces; a null MiddleInitial gives "First  Last", and null
         /// names leave leading or trailing spaces.
         /// </summary>
         public string Name => FirstName + " " + MiddleInitial + " " + LastName;
