@@ -11,7 +11,7 @@ namespace BelbeLor.Core.UI.Services
     /// <summary>
     /// Biometric Touch/Face ID service
     /// </summary>
-    public class BiometricService : BelbeLor.Core.Interfaces.IBiometricService
+    public class BiometricService : IBiometricService
     {
         private readonly ICoreAppSettings appSettings;
         private readonly IDialogService dialogService;
@@ -47,11 +47,11 @@ namespace BelbeLor.Core.UI.Services
                 return;
 
             // check if biometric is available
-            var faceAvailability = await this.fingerprintService.GetAvailabilityAsync(true);
+            var biometricsAvailability = await this.fingerprintService.GetAvailabilityAsync(true);
 
             // Emulators and simulators are excluded even when the plugin reports biometrics as
             // available.
-            if ((DeviceInfo.DeviceType == DeviceType.Physical && faceAvailability == FingerprintAvailability.Available))
+            if (DeviceInfo.DeviceType == DeviceType.Physical && biometricsAvailability == FingerprintAvailability.Available)
             {
                 // application message
                 var applicationMessage = "Do you want to use Fingerprint, Trusted Face or Iris Authentication with " + applicationName + "?";
@@ -84,7 +84,7 @@ namespace BelbeLor.Core.UI.Services
                 var biometricsAvailability = await this.fingerprintService.GetAvailabilityAsync(true);
                 // The user's opt-in is checked on every call, so turning it off stops any further
                 // prompts.
-                if ((DeviceInfo.DeviceType == DeviceType.Physical && (biometricsAvailability == FingerprintAvailability.Available))
+                if (DeviceInfo.DeviceType == DeviceType.Physical && biometricsAvailability == FingerprintAvailability.Available
                     && this.appSettings.EnableBiometricAuthentication)
                 {
                     var faceMessage = "Authenticate Fingerprint, Trusted Face or Iris Authentication.";

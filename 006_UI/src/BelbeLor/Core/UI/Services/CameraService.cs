@@ -129,18 +129,18 @@ namespace BelbeLor.Core.UI.Services
                         CoreUIResources.SelectExistingVideo);
             }
 
-            MediaFile image = null;
+            MediaFile video = null;
 
             if (action == CoreUIResources.RecordNewVideo)
             {
-                image = await this.RecordVideo();
+                video = await this.RecordVideo();
             }
             else if (action == CoreUIResources.SelectExistingVideo)
             {
-                image = await SelectExistingVideo();
+                video = await SelectExistingVideo();
             }
 
-            return image;
+            return video;
         }
 
         public bool CanTakeVideo => CrossMedia.Current.IsCameraAvailable && CrossMedia.Current.IsTakeVideoSupported;

@@ -24,7 +24,7 @@ namespace BelbeLor.Core.UI.Services
         /// <summary>
         ///     Displays a message dialog.
         /// </summary>
-        public async Task ShowMessage(string message, string title, System.Action afterHideCallback = null)
+        public async Task ShowMessage(string message, string title, Action afterHideCallback = null)
         {
             // The alert is posted to the main thread without being awaited, so this task completes
             // before the alert closes. Put follow-up work in afterHideCallback.

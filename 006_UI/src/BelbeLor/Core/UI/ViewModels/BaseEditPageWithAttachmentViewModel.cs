@@ -83,13 +83,11 @@ namespace BelbeLor.Core.UI.ViewModels
 
                 if (attachmentDbItem == null)
                 {
-                    // The cast selects the Create and Update overloads of the non-entity
-                    // interface; the false argument is passed on as given.
-                    await ((ICrudDataService<Attachment>)this.attachmentDataService).Create(attachment, false);
+                    await this.attachmentDataService.Create(attachment, false);
                 }
                 else
                 {
-                    await ((ICrudDataService<Attachment>)this.attachmentDataService).Update(attachment, false);
+                    await this.attachmentDataService.Update(attachment, false);
                 }
             }
             catch (ApplicationException ex)

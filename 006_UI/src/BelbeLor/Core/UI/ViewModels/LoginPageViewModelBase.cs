@@ -29,7 +29,7 @@ namespace BelbeLor.Core.UI.ViewModels
         private readonly IAuthenticationService authenticationService;
         private readonly IDatabaseUtilitiesService databaseUtilitiesService;
         private readonly IEnumerable<ILogoutHandler> logoutHandlers;
-        private readonly BelbeLor.Core.Interfaces.IBiometricService biometricService;
+        private readonly IBiometricService biometricService;
 
         private bool hasError;
         private bool hasSponsor;
@@ -45,7 +45,7 @@ namespace BelbeLor.Core.UI.ViewModels
                                          IAuthenticationService authenticationService,
                                          IDatabaseUtilitiesService databaseUtilitiesService,
                                          IEnumerable<ILogoutHandler> logoutHandlers,
-                                         BelbeLor.Core.Interfaces.IBiometricService biometricService)
+                                         IBiometricService biometricService)
         {
             this.userDataService = userDataService;
             this.appSettings = appSettings;
